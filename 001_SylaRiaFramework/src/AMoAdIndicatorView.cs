@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class AMoAdIndicatorView : MonoBehaviour {
+
+	void OnMouseDown(){
+		AdManager.ins.HideInterstitial();
+	}
+	
+}

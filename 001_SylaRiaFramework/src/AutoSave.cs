@@ -1,0 +1,27 @@
+using UnityEngine;
+
+
+
+public class AutoSave : MonoBehaviour {
+
+	float timer;
+
+	float time = 60f;
+
+	void Awake(){
+		//１，シーンを跨ぐ設定。
+		DontDestroyOnLoad(this.gameObject);
+	}
+	void Update () {
+		timer += Time.deltaTime;
+
+		if(timer >= time){
+			Debug.Log ("AutoSave");
+			timer = 0;
+			
+			SMonoBehaviour<DataManager>.Instance.SaveSaveData();
+			Memorizer.Save(false);
+		}
+	}
+	
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class DontDestroyOnLoadObject : MonoBehaviour {
+	void Awake()
+	{
+		//１，シーンを跨ぐ設定。
+		DontDestroyOnLoad(this.gameObject);
+	}
+
+}

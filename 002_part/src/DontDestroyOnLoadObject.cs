@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class DontDestroyOnLoadObject : MonoBehaviour {
+	void Awake(){
+		DontDestroyOnLoad (gameObject);
+	}
+}
