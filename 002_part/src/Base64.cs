@@ -126,7 +126,7 @@ public static class Base64
 		    new System.Security.Cryptography.SHA1CryptoServiceProvider();
 	    System.Text.UTF8Encoding enc =
 		    new System.Text.UTF8Encoding();
-	    byte[] bytes_sha1_in = enc.GetBytes("apple");
+	    byte[] bytes_sha1_in = enc.GetBytes(srcStr);
 
 	    //ハッシュ値を計算する
 	    byte[] bytes_sha1_out = sha1.ComputeHash(bytes_sha1_in);

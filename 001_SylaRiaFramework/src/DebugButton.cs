@@ -1,0 +1,6 @@
+/// <summary>
+/// デバッグメニューを開くボタン。シーンに一つ。
+/// </summary>
+public class DebugButton : SMonoBehaviour<DebugButton>
+{
+}

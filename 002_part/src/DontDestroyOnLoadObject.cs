@@ -1,7 +1,0 @@
-using UnityEngine;
-
-public class DontDestroyOnLoadObject : MonoBehaviour {
-	void Awake(){
-		DontDestroyOnLoad (gameObject);
-	}
-}
