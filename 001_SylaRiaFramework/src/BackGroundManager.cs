@@ -7,7 +7,14 @@ using System.Collections;
 /// </summary>
 public class BackGroundManager : SMonoBehaviour<BackGroundManager>
 {
-	public IEnumerator OnBackGroundCalc(GameObject target, float a, float b, float c, float d, Action callback, bool isEnemy){
-		throw new NotImplementedException("BackGroundManager.OnBackGroundCalc: issue 4");
+	// 表示用の引数(対象、位置と大きさ、終了時の処理、エネミー表示)。DataManagerからは既定値で呼ばれる。
+	public IEnumerator OnBackGroundCalc(GameObject target, float x, float y, float w, float h, Action callback, bool isEnemy){
+		DataManager DM = SMonoBehaviour<DataManager>.Instance;
+		double seconds = DM.onResumeTime - DM.onPauseTime;
+		if(seconds > 0){
+			DM.SetAddProd(DM.Speed * seconds);
+		}
+		if(callback != null) callback();
+		yield break;
 	}
 }

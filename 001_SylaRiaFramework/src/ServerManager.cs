@@ -28,11 +28,11 @@ public class ServerManager : SMonoBehaviour<ServerManager>
 			ServerErrorDialog();
 			yield break;
 		}
-		Dictionary<string, string[]> binds = new Dictionary<string, string[]>();
+		Dictionary<string, string> binds = new Dictionary<string, string>();
 		foreach(string line in www.text.Replace("\r", string.Empty).Split("\n"[0])){
 			int i = line.IndexOf(',');
 			if(i <= 0) continue;
-			binds[line.Substring(0, i)] = line.Substring(i + 1).Split('|');
+			binds[line.Substring(0, i)] = line.Substring(i + 1);
 		}
 		Server.binds = binds;
 

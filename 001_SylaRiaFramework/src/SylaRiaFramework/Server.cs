@@ -13,17 +13,22 @@ namespace SylaRiaFramework
 		public const string SAVE_DATA_PASS_PATH = "SylaRiaSaveData";	// セーブデータ署名のソルト
 
 		// ServerManagerが起動時にセットする。
-		public static Dictionary<string, string[]> binds = new Dictionary<string, string[]>();
+		public static Dictionary<string, string> binds = new Dictionary<string, string>();
 
 		/// <summary>
-		/// keyのバインド値のindex番目。なければstring.Empty。
+		/// keyのバインド値。なければstring.Empty。
 		/// </summary>
-		public static string GetBind(string key, int index = 0){
-			string[] values;
-			if(binds.TryGetValue(key, out values) && index < values.Length){
-				return values[index];
-			}
-			return string.Empty;
+		public static string GetBind(string key){
+			string value;
+			return binds.TryGetValue(key, out value) ? value : string.Empty;
+		}
+
+		/// <summary>
+		/// keyのバインド値を'|'で区切ったindex番目。なければstring.Empty。
+		/// </summary>
+		public static string GetBind(string key, int index){
+			string[] values = GetBind(key).Split('|');
+			return index < values.Length ? values[index] : string.Empty;
 		}
 	}
 }
