@@ -28,7 +28,7 @@ public class HostExample
 		this.output = output;
 		// 型は Game, Plugins, UnityEngine の順に名前で探す。
 		assemblies.Add(typeof(SMonoBehaviour<>).Assembly);
-		try { assemblies.Add(Assembly.Load("Plugins")); } catch (Exception) { }
+		assemblies.Add(typeof(AD_AdMob).Assembly);
 		assemblies.Add(typeof(GameObject).Assembly);
 	}
 
@@ -176,12 +176,13 @@ public class HostExample
 	static object Value(Type type, string text)
 	{
 		if (type == typeof(string)) return text;
-		if (type.IsArray) {
-			Type e = type.GetElementType();
+		bool list = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>);
+		if (type.IsArray || list) {
+			Type e = list ? type.GetGenericArguments()[0] : type.GetElementType();
 			string[] items = text.Length == 0 ? new string[0] : text.Split(',');
 			Array a = Array.CreateInstance(e, items.Length);
 			for (int i = 0; i < items.Length; i++) a.SetValue(Value(e, e == typeof(string) ? items[i] : items[i].Trim()), i);
-			return a;
+			return list ? Activator.CreateInstance(type, a) : a;
 		}
 		if (text.StartsWith("@")) {
 			GameObject go = Find(text.Substring(1));

@@ -42,17 +42,18 @@ public class EnemyTests : GameTest
 		dm.Prod = 1000;
 		Run(Enemies + "run 0.5");
 		EnemyManager em = SMonoBehaviour<EnemyManager>.Instance;
-		GameObject enemy = Engine.Find(EM + "/" + em.key);
-		Assert.True(dm.tableEnemy.ContainsKey(enemy.name));
-		double share = 1000 * Rate(dm, em.key, 1) / 5;	// "Enemy" row: 5 attacks every 3 s
+		string key = em.key;
+		GameObject enemy = Engine.Find(EM + "/" + key);
+		Assert.True(dm.tableEnemy.ContainsKey(key));
+		double share = 1000 * Rate(dm, key, 1) / 5;	// "Enemy" row: 5 attacks every 3 s
 		Vector3 at = enemy.transform.position;
 		Run("run 10");
 		Assert.NotEqual(at, enemy.transform.position);
 		Assert.Equal(1000 - 3 * share, dm.Prod, 6);
 		Assert.Equal(3 * share, dm.enemyDestroy, 6);
-		Run("send " + EM + "/" + enemy.name + " OnTouch\nrun 0.1");
+		Run("send " + EM + "/" + key + " OnTouch\nrun 0.1");
 		Assert.True(enemy == null);
-		Assert.Equal(new object[] { enemy.name, "撃退した", 3 * share }, new object[] { dm.enemyNameLog[0], dm.enemyStatusLog[0], dm.enemyDestroyLog[0] });
+		Assert.Equal(new object[] { key, "撃退した", 3 * share }, new object[] { dm.enemyNameLog[0], dm.enemyStatusLog[0], dm.enemyDestroyLog[0] });
 		Assert.Equal(1, dm.enemyEncount);
 		Assert.Equal(1, dm.enemyBreakOnApp);
 		Assert.True(em.isFirstBreak);
@@ -201,7 +202,7 @@ public class EnemyTests : GameTest
 		Assert.Equal("Story", Application.loadedLevelName);
 		GameObject text = Engine.Find("StoryManager/Text(Clone)");
 		Assert.InRange(text.GetComponent<CommonSetting>().y, 900, 999);
-		Assert.False(text.transform.Find("bt_start").gameObject.activeSelf);
+		Assert.False(text.transform.FindChild("bt_start").gameObject.activeSelf);
 		Run("send StoryManager/Skip(Clone) OnTouch\nrun 0.1");
 		Assert.Equal("Main", Application.loadedLevelName);
 		Assert.True(text == null);

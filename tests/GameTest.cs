@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -10,13 +12,54 @@ using Xunit;
 /// </summary>
 public abstract class GameTest : IDisposable
 {
+	static StubServers servers;
 	static GameTest()
 	{
 		Environment.SetEnvironmentVariable("SYLARIA_DATA", Path.Combine(Path.GetTempPath(), "sylaria-tests-" + Guid.NewGuid().ToString("N")));
+		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+		free.Start();
+		Environment.SetEnvironmentVariable("SYLARIA_SERVER", "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port);
+		free.Stop();
+	}
+
+	protected readonly StringWriter Output = new StringWriter();
+	protected readonly HostExample Host;
+
+	/// <summary>Feeds host example commands, one a line.</summary>
+	protected void Run(string commands)
+	{
+		Host.ExecuteAll(new StringReader(commands));
+	}
+
+	/// <summary>What the host's show command prints for path.</summary>
+	protected string Show(string path)
+	{
+		int start = Output.GetStringBuilder().Length;
+		Host.Execute("show " + path);
+		return Output.ToString().Substring(start);
+	}
+
+	/// <summary>
+	/// The game's start: the stand-in servers, level Main with the managers and ad plug-ins,
+	/// then frames until DataManager has loaded the tables.
+	/// </summary>
+	protected DataManager StartGame()
+	{
+		if (servers == null) {
+			string root = AppDomain.CurrentDomain.BaseDirectory;
+			while (!File.Exists(Path.Combine(root, "Game.csproj")))
+				root = Path.GetDirectoryName(root.TrimEnd('/'));
+			servers = StubServers.Start(Environment.GetEnvironmentVariable("SYLARIA_SERVER"), Path.Combine(root, "data"));
+		}
+		Run("level Main\nnew GameManager DataManager AdManager AD_AdMob AD_AMoAdManager AD_NoahManager AdstirVideoReward");
+		DataManager DM = SMonoBehaviour<DataManager>.Instance;
+		Assert.True(Engine.RunUntil(() => DM.isLoadedAll, 30f));
+		return DM;
 	}
 
 	protected GameTest()
 	{
+		Host = new HostExample(Output);
 		Engine.Reset();
 		Directory.CreateDirectory(Application.persistentDataPath);
 		foreach (string file in Directory.GetFiles(Application.persistentDataPath))
