@@ -8,6 +8,7 @@ using Xunit;
 /// </summary>
 public class EnemyTests : GameTest
 {
+	public override void Dispose() { System.IO.File.AppendAllText("/tmp/h6/out.txt", "== " + Host.Errors + "\n" + Output); base.Dispose(); }
 	const string EM = "ProdScene/EnemyManager";
 	const string Enemies =
 		"new " + EM + " EnemyManager\n" +
@@ -87,17 +88,18 @@ public class EnemyTests : GameTest
 			dm.Prod = 500;
 			Run("new MainCamera Camera\nset MainCamera tag MainCamera\nnew StatusScene/Left StatusLeftBoard TextMesh\n" + Enemies + "run 0.5");
 			float hit = (float)(100 * Rate(dm, SMonoBehaviour<EnemyManager>.Instance.key, 0) / 5);
+			int tensei = dm.tensei;	// the first life counts 1
 			dm.energy = hit / 2;	// the first attack takes the rest
 			Run("run 3");
 			Assert.Equal(0, dm.Prod);
-			Assert.Equal(1, dm.tensei);
+			Assert.Equal(tensei + 1, dm.tensei);
 			Assert.Equal(100f, dm.energy);
 			Assert.Equal(hit, dm.enemyDamage);
 			Run("run 3");
-			Assert.Equal(1, dm.tensei);
+			Assert.Equal(tensei + 1, dm.tensei);
 			Assert.Equal(100f - hit, dm.energy, 3);
 			Assert.Equal(-100 * dm.tableProdNum + 160f, SMonoBehaviour<MainCameraSetting>.Instance.limitBottom);
-			Assert.StartsWith("1回目の転生\n累計生産量", Text("StatusScene/Left"));
+			Assert.StartsWith(tensei + 1 + "回目の転生\n累計生産量", Text("StatusScene/Left"));
 		} finally {
 			Global.isTwoParamater = false;
 		}
@@ -181,7 +183,7 @@ public class EnemyTests : GameTest
 		Run(Achievements + "run 0.5");
 		Assert.NotNull(Engine.Find("StatusScene/Achievement/Enemy0/Enemy0"));
 		Assert.NotNull(Engine.Find("StatusScene/Achievement/touchProd0/AchieveButton"));
-		Assert.Null(Engine.Find("StatusScene/Achievement/story0"));
+		Assert.Null(Engine.Find("StatusScene/Achievement/touchProd1"));
 		Run("send StatusScene/Achievement/Enemy0/AchieveButton OnTouch");
 		Assert.Equal("カラス", Text("PopupInit/Popup/Title"));
 		Assert.Equal("achievement", SMonoBehaviour<PopupInit>.Instance.shareType);

@@ -28,7 +28,8 @@ public abstract class GameTest : IDisposable
 	/// <summary>Feeds host example commands, one a line.</summary>
 	protected void Run(string commands)
 	{
-		Host.ExecuteAll(new StringReader(commands));
+		foreach (string line in commands.Split('\n'))
+			Host.Execute(line);	// ExecuteAll would end with quit
 	}
 
 	/// <summary>What the host's show command prints for path.</summary>
