@@ -8,7 +8,6 @@ using Xunit;
 /// </summary>
 public class EnemyTests : GameTest
 {
-	public override void Dispose() { System.IO.File.AppendAllText("/tmp/h6/out.txt", "== " + Host.Errors + "\n" + Output); base.Dispose(); }
 	const string EM = "ProdScene/EnemyManager";
 	const string Enemies =
 		"new " + EM + " EnemyManager\n" +
