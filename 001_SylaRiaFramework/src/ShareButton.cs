@@ -28,7 +28,7 @@ public class ShareButton : MonoBehaviour {
 			SMonoBehaviour<DataManager>.Instance.tableSomething["SharePopup"][2],
 			SMonoBehaviour<DataManager>.Instance.tableSomething["SharePopup"][3],
 			string.Empty,
-			"ok"
+			"server"
 		};
 
 		string path = "PurchaseScene/Share/Share/TwitterIcon.png";
