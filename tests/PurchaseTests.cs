@@ -29,7 +29,7 @@ public class PurchaseTests : GameTest
 	DataManager DM;
 	ExplainManager EM;
 
-	DataManager Open(bool tutorialDone = true)
+	void Open(bool tutorialDone = true)
 	{
 		DM = StartGame();
 		WeaponButton.isFirstBuy = false;
@@ -38,7 +38,6 @@ public class PurchaseTests : GameTest
 		EM = SMonoBehaviour<ExplainManager>.Instance;
 		for (int i = 0; tutorialDone && i < 18; i++) EM.isExplained[i] = true;
 		Engine.Run(0.5f);
-		return DM;
 	}
 
 	void Tap(string path) { Run("send " + path + " OnTouch"); Engine.Run(0.1f); }
@@ -163,6 +162,10 @@ public class PurchaseTests : GameTest
 		Assert.Equal("touchProd0", DM.TouchprodName);
 		Assert.Equal(48, DM.Prod);
 		Assert.True(PopupOpen());
+		Assert.True(Engine.Find("FilterManager/Filter").activeSelf);
+		Tap("PopupInit/Popup/Close");
+		Assert.False(PopupOpen());
+		Assert.False(Engine.Find("FilterManager/Filter").activeSelf);
 	}
 
 	[Fact]

@@ -80,6 +80,7 @@ public class DownloadManager : MonoBehaviour {
 		dq.type = type;
 		dq.callback = callback;
 		dq.filePath = filePath;
+		dq.assetName = filePath;
 		downloadQueue.Enqueue(dq);
 
 	}
