@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using SylaRiaFramework;
 
 /// <summary>
@@ -28,13 +27,7 @@ public class ServerManager : SMonoBehaviour<ServerManager>
 			ServerErrorDialog();
 			yield break;
 		}
-		Dictionary<string, string> binds = new Dictionary<string, string>();
-		foreach(string line in www.text.Replace("\r", string.Empty).Split("\n"[0])){
-			int i = line.IndexOf(',');
-			if(i <= 0) continue;
-			binds[line.Substring(0, i)] = line.Substring(i + 1);
-		}
-		Server.binds = binds;
+		Server.binds = CSVUtility.ParseKVS(www.text);
 
 		bool isChip = false;
 		yield return StartCoroutine(Chip("init", 0, delegate(bool res){ isChip = res; }));
@@ -65,10 +58,10 @@ public class ServerManager : SMonoBehaviour<ServerManager>
 		WWW www = new WWW(string.Format("{0}/api/chip.php?uid={1}&type={2}&chip={3}",
 			Server.APP_ROOT, WWW.EscapeURL(IDManager.instance.trackingID), type, chip));
 		yield return www;
-		int total;
+		int total = 0;
 		bool res = www.error == null && int.TryParse(www.text.Trim(), out total);
 		if(res){
-			User.chip = int.Parse(www.text.Trim());
+			User.chip = total;
 		}else{
 			ServerErrorDialog();
 		}
