@@ -20,10 +20,15 @@ public class ProdTests : GameTest
 		"set PurchaseScene/AutoProdManager AutoProdManager.AutoProd @Resources/Row\n" +
 		"run 0.2";
 
-	void BuyProducer(DataManager DM, string key, int count)
+	// Starts with the producer rows and prod to spend, then taps Add count times.
+	DataManager BuyProducers(double prod, string key, int count)
 	{
+		DataManager DM = StartGame();
+		Run(ProducerRows);
+		DM.Prod = prod;
 		for (int i = 0; i < count; i++)
 			Run("send PurchaseScene/" + key + "/Add" + key + " OnBuy");
+		return DM;
 	}
 
 	[Fact]
@@ -42,10 +47,7 @@ public class ProdTests : GameTest
 	[Fact]
 	public void BoughtProducersMakeProductionEachSecond()
 	{
-		DataManager DM = StartGame();
-		Run(ProducerRows);
-		DM.Prod = 1000;
-		BuyProducer(DM, "AutoProd0", 2);
+		DataManager DM = BuyProducers(1000, "AutoProd0", 2);
 
 		double perUnit = double.Parse(DM.tableProd["AutoProd0"][6]);
 		double cost = double.Parse(DM.tableProd["AutoProd0"][3]);
@@ -73,10 +75,8 @@ public class ProdTests : GameTest
 	[Fact]
 	public void ProducersCostWhatTheTableSays()
 	{
-		DataManager DM = StartGame();
-		Run(ProducerRows);
-		DM.Prod = double.Parse(DM.tableProd["AutoProd1"][3]) - 1;
-		BuyProducer(DM, "AutoProd1", 1);
+		DataManager DM = BuyProducers(499, "AutoProd1", 1);
+		Assert.Equal(500, double.Parse(DM.tableProd["AutoProd1"][3]));
 
 		Assert.Equal(0, DM.autoprodNum["AutoProd1"]);
 		Assert.Equal(0, DM.Speed);
@@ -85,10 +85,7 @@ public class ProdTests : GameTest
 	[Fact]
 	public void AQuitThenARestartRestoresProdAndAddsTheTimeAway()
 	{
-		DataManager DM = StartGame();
-		Run(ProducerRows);
-		DM.Prod = 1000;
-		BuyProducer(DM, "AutoProd0", 3);
+		DataManager DM = BuyProducers(1000, "AutoProd0", 3);
 		double speed = DM.Speed;
 		Engine.Quit();
 		double saved = double.Parse(Memorizer.GetString("prod"));
