@@ -48,6 +48,8 @@ public class HostExample
 				if (File.Exists(Path.Combine(d.FullName, "Game.csproj"))) root = Path.Combine(d.FullName, "data");
 			}
 			servers = StubServers.Start(string.IsNullOrEmpty(prefix) ? "http://127.0.0.1:8765/" : prefix, root ?? "data");
+			DateTimeOffset start = DateTimeOffset.Now;
+			servers.Clock = () => start.AddSeconds(Time.realtimeSinceStartup);	// ゲームと同じフレーム時間
 		}
 		HostExample host = new HostExample(Console.Out);
 		using (TextReader input = file != null ? File.OpenText(file) : Console.In) host.ExecuteAll(input);

@@ -44,25 +44,36 @@ public class AccountTests : GameTest
 	public void AGoodSignUpLogsIn()
 	{
 		CommonUIDManager CUM = StartAccounts();
-		SignUp("user" + Guid.NewGuid().ToString("N").Substring(0, 6) + "@mail.example", "abc12345");
+		Engine.Run(180f);	// 代役のサーバーの時計もフレーム時間で進む
+		SignUp(NewEmail(), "abc12345");
 
 		Assert.True(Engine.RunUntil(() => CUM.logined, 10f));
 		Assert.NotEqual(string.Empty, CUM.commonUID);
 		Assert.Empty(CUM.errorLists);
 	}
 
+	static string NewEmail()
+	{
+		return "user" + Guid.NewGuid().ToString("N").Substring(0, 6) + "@mail.example";
+	}
+
 	[Fact]
-	public void ANegativeRewardWithoutLoginGoesThroughTheChipApi()
+	public void ChipsSpentWhileLoggedInLeaveTheAccountAndTheChipServer()
 	{
 		CommonUIDManager CUM = StartAccounts();
-		bool added = false, paid = false;
+		SignUp(NewEmail(), "abc12345");
+		Assert.True(Engine.RunUntil(() => CUM.logined, 10f));
+		bool added = false, read = false;
 		ServerManager.instance.ChipAPI("test", 30, delegate(bool res) { added = res; });
 		Assert.True(Engine.RunUntil(() => added, 10f));
 		int before = User.chip;
 
-		CUM.AddReward(11, string.Empty, -20, delegate(string res) { paid = true; });
+		CUM.AddReward(11, string.Empty, -20);	// BoostBuy の払い方。reward_verify が ChipAPI に回す
+		Assert.True(Engine.RunUntil(() => User.chip == before - 20, 10f));
 
-		Assert.True(Engine.RunUntil(() => paid, 10f));
+		User.chip = 0;
+		ServerManager.instance.ChipAPI("test", 0, delegate(bool res) { read = res; });
+		Assert.True(Engine.RunUntil(() => read, 10f));
 		Assert.Equal(before - 20, User.chip);
 	}
 

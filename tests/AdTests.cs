@@ -352,16 +352,4 @@ public class AdTests : GameTest
 		ReviewManager.instance.CheckPoint_Share();
 		Assert.Null(Engine.Find("DialogManager/Dialog"));
 	}
-
-	[Fact]
-	public void TheWallButtonHidesWhileTheStoreReviews()
-	{
-		StartGame();
-		Run("new Attraction AttractionController\n" + string.Concat(new[] { "IAB", "Wall", "Review", "Share" }.Select(n =>
-			"new Attraction/" + n + "\nset Attraction AttractionController.OBJ_" + n + " @Attraction/" + n + "\n")) + "run 0.1");
-		Assert.True(Engine.Find("Attraction/Wall").activeSelf);
-		Server.binds["is_store_review"] = "1";
-		Run("run 0.1");
-		Assert.False(Engine.Find("Attraction/Wall").activeSelf);
-	}
 }

@@ -13,6 +13,7 @@ using Xunit;
 public abstract class GameTest : IDisposable
 {
 	static StubServers servers;
+	static DateTimeOffset start;	// 代役のサーバーの時計: テストの始まり＋フレーム時間
 	static GameTest()
 	{
 		Environment.SetEnvironmentVariable("SYLARIA_DATA", Path.Combine(Path.GetTempPath(), "sylaria-tests-" + Guid.NewGuid().ToString("N")));
@@ -51,6 +52,7 @@ public abstract class GameTest : IDisposable
 			while (!File.Exists(Path.Combine(root, "Game.csproj")))
 				root = Path.GetDirectoryName(root.TrimEnd('/'));
 			servers = StubServers.Start(Environment.GetEnvironmentVariable("SYLARIA_SERVER"), Path.Combine(root, "data"));
+			servers.Clock = () => start.AddSeconds(Time.realtimeSinceStartup);
 		}
 		Run("level Main\nnew GameManager DataManager AdManager AD_AdMob AD_AMoAdManager AD_NoahManager AdstirVideoReward");
 		DataManager DM = SMonoBehaviour<DataManager>.Instance;
@@ -62,6 +64,7 @@ public abstract class GameTest : IDisposable
 	{
 		Host = new HostExample(Output);
 		Engine.Reset();
+		start = DateTimeOffset.Now;
 		Directory.CreateDirectory(Application.persistentDataPath);
 		foreach (string file in Directory.GetFiles(Application.persistentDataPath))
 			File.Delete(file);

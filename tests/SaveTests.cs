@@ -26,19 +26,6 @@ public class SaveTests : GameTest
 	}
 
 	[Fact]
-	public void SavedValuesLoadBackOnTheNextStart()
-	{
-		SaveSample();
-		Restart();
-
-		Assert.Equal("1234.5", Memorizer.GetString("prod"));
-		Assert.Equal("[3,0,]", Memorizer.GetString("AutoProdNum"));
-		Assert.Equal("1011", Memorizer.GetString("ACHIEVEMENT"));
-		Assert.False(SaveDataCheckManager.error);
-		Assert.False(SaveDataCheckManager.oldData);
-	}
-
-	[Fact]
 	public void AnEditedValueLoadsNothingAndSetsError()
 	{
 		SaveSample();

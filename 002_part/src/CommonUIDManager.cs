@@ -612,7 +612,7 @@ public class CommonUIDManager : MonoBehaviour
         if ( downloadPublicKey != publicKey ) {
             return;
         }
-        if(donateChip > 0) {
+        if(donateChip != 0) {
             ServerManager.instance.ChipAPI ( "common", donateChip, (response) => {
             });
         }

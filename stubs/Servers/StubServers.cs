@@ -43,6 +43,9 @@ public class StubServers
 	readonly HashSet<string> officialLogined = new HashSet<string>();
 	int rewardSeq;
 
+	/// <summary>サーバーが渡す時刻（秒、format=1、data_app_received_date）はすべてこの時計から。動かすプロセスが差し替える。</summary>
+	public Func<DateTimeOffset> Clock = () => DateTimeOffset.Now;
+
 	StubServers(string dataRoot)
 	{
 		this.dataRoot = Path.GetFullPath(dataRoot).TrimEnd(Path.DirectorySeparatorChar);
@@ -149,9 +152,10 @@ public class StubServers
 
 	string Route(string path, NameValueCollection q, Dictionary<string, string> form, ref int code, ref string type)
 	{
-		long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		DateTimeOffset clock = Clock();
+		long now = clock.ToUnixTimeSeconds();
 		if (path.EndsWith("/api/time.php")) {
-			return q["format"] == "1" ? DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss", CultureInfo.InvariantCulture) : now.ToString();
+			return q["format"] == "1" ? clock.ToString("yyyy/MM/dd HH:mm:ss", CultureInfo.InvariantCulture) : now.ToString();
 		}
 		if (path.EndsWith("/api/chip.php")) {
 			return Chip(q, ref code);
@@ -328,7 +332,7 @@ public class StubServers
 					{ "data_id", (++rewardSeq).ToString() },
 					{ "data_reward", rewardId.ToString() },
 					{ "data_status", reason },
-					{ "data_app_received_date", DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss", CultureInfo.InvariantCulture) },
+					{ "data_app_received_date", Clock().ToString("yyyy/MM/dd HH:mm:ss", CultureInfo.InvariantCulture) },
 				});
 				acc.chip += chip;
 				return Reply(new Dictionary<string, object> { { "error_code", "0" } }, uid.Substring(2, 4), now);

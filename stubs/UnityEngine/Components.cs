@@ -86,17 +86,14 @@ namespace UnityEngine
 
 	public class AudioClip : Object { }
 
-	/// <summary>音は出ない。鳴っているかどうかだけ持つ。</summary>
+	/// <summary>音は出ない。鳴らすはずのクリップの名前を出力に書く。</summary>
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip { get; set; }
-		public float volume { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool isPlaying { get; private set; }
 
-		public void Play() { isPlaying = clip != null; }
-		public void Stop() { isPlaying = false; }
-		public void PlayOneShot(AudioClip clip) { }
+		public void Play() { PlayOneShot(clip); }
+		public void PlayOneShot(AudioClip clip) { if (clip != null) Debug.Log("[Sound] " + clip.name); }
 	}
 
 	public enum TextureFormat { RGBA32 = 4, ATC_RGBA8 = 36 }
@@ -148,7 +145,7 @@ namespace UnityEngine
 	/// 絵は無いので、Sprite を求められて何も無ければ、パスを名前にした空の Sprite を返す。</summary>
 	public static class Resources
 	{
-		internal static readonly Dictionary<string, Sprite> placeholders = new Dictionary<string, Sprite>();
+		internal static readonly Dictionary<string, Object> placeholders = new Dictionary<string, Object>();
 
 		public static Object Load(string path) { return Engine.Find("Resources/" + path); }
 
@@ -156,11 +153,11 @@ namespace UnityEngine
 		{
 			GameObject go = Engine.Find("Resources/" + path);
 			T found = go == null ? null : As<T>(go);
-			if (found == null && typeof(T) == typeof(Sprite)) {
-				Sprite s;
+			if (found == null && (typeof(T) == typeof(Sprite) || typeof(T) == typeof(AudioClip))) {	// 無い絵と音は空の代わり
+				Object s;
 				if (!placeholders.TryGetValue(path, out s))
-					placeholders[path] = s = new Sprite { name = path };
-				return (T)(Object)s;
+					placeholders[path] = s = typeof(T) == typeof(Sprite) ? (Object)new Sprite { name = path } : new AudioClip { name = path };
+				return (T)s;
 			}
 			return found;
 		}

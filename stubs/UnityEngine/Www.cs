@@ -39,7 +39,7 @@ namespace UnityEngine
 			requestUrl = url;
 			byte[] post = form == null ? null : Encoding.UTF8.GetBytes(form.body.ToString());
 			Interlocked.Increment(ref pending);
-			ThreadPool.QueueUserWorkItem(_ => Fetch(post));
+			new Thread(() => Fetch(post)) { IsBackground = true }.Start();
 		}
 
 		public string url { get { return requestUrl; } }
