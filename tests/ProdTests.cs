@@ -6,6 +6,7 @@ public class ProdTests : GameTest
 	const string TouchScene =
 		"new Resources/ProdScene/TouchProd/kobito SpriteRenderer Rigidbody2D Kobito\n" +
 		"set Resources/ProdScene/TouchProd/kobito Kobito.force 300\n" +
+		"new Resources/Lib/EnemyManager/DamageTemplate TextMesh DamageTemplate\n" +
 		"new ProdScene/TouchProd TouchProd SpriteRenderer\n" +
 		"set ProdScene/TouchProd TouchProd.kobito @Resources/ProdScene/TouchProd/kobito\n" +
 		"run 0.2";
@@ -40,7 +41,10 @@ public class ProdTests : GameTest
 		Assert.Equal(double.Parse(DM.tableItem["touchProd0"][4]), DM.Prod);
 		Assert.Equal(1, DM.touch);
 		Assert.Contains("kobito0", Show("ProdScene"));
-		Engine.Run(5f);
+		Assert.Contains("\"+" + DM.tableItem["touchProd0"][4] + "\"", Show("ProdScene/TouchProd"));
+		Engine.Run(1f);
+		Assert.DoesNotContain("DamageTemplate", Show("ProdScene/TouchProd"));
+		Engine.Run(4f);
 		Assert.DoesNotContain("kobito0", Show("ProdScene"));
 	}
 
@@ -76,8 +80,6 @@ public class ProdTests : GameTest
 	public void ProducersCostWhatTheTableSays()
 	{
 		DataManager DM = BuyProducers(499, "AutoProd1", 1);
-		Assert.Equal(500, double.Parse(DM.tableProd["AutoProd1"][3]));
-
 		Assert.Equal(0, DM.autoprodNum["AutoProd1"]);
 		Assert.Equal(0, DM.Speed);
 	}

@@ -74,12 +74,16 @@ public class PurchaseTests : GameTest
 		Assert.Contains(DM.tableSomething["Explain17"][1].Replace("\n", "\\n"), Show("ExplainManager"));
 		Assert.Equal(2, DM.autoprodSpeed["AutoProd0"]);
 
-		DM.SaveSaveData();
-		UnityEngine.Object.Destroy(EM.gameObject);
-		Engine.Step();
+		Engine.Quit();
+		Engine.Reset();	// the next start, with ExplainManager awake before GameManager
+		Memorizer.list.Clear();
+		Run("new ExplainManager ExplainManager");
+		DM = StartGame();
+		Engine.Run(0.5f);
 		EM = SMonoBehaviour<ExplainManager>.Instance;
 		Assert.True(EM.isExplained[17]);
 		Assert.False(EM.isExplained[9]);
+		Assert.DoesNotContain(DM.tableSomething["Explain0"][1].Replace("\n", "\\n"), Show("ExplainManager"));
 	}
 
 	[Fact]
@@ -230,7 +234,7 @@ public class PurchaseTests : GameTest
 	{
 		Open();
 		const string S = "PurchaseScene/Share/";
-		Run("new " + S + "ShareButton SpriteRenderer ShareButton\n" +
+		Run(Accounts + "new " + S + "ShareButton SpriteRenderer ShareButton\n" +
 			"new " + S + "ShareBoost SpriteRenderer ShareBoost\nnew " + S + "ShareBoost/Text TextMesh\n" +
 			"set " + S + "ShareBoost ShareBoost.Text @" + S + "ShareBoost/Text\n" +
 			"new " + S + "Twitter SpriteRenderer LinkTwitter\nnew " + S + "Facebook SpriteRenderer LinkFaceBook\n" +
@@ -240,6 +244,7 @@ public class PurchaseTests : GameTest
 		DM.sumprod = 123456;
 		Engine.Run(0.5f);
 		string text = "へーまんを12.35万作りました！";
+		int chips = User.chip;
 		foreach (string taps in new[] { "ShareButton OK", "ShareBoost OK", "Twitter", "Facebook", "Line", "TwitterBoost", "FacebookBoost", "Achievement OK" }) {
 			Intent.lastText = null;
 			string[] t = taps.Split(' ');
@@ -248,6 +253,12 @@ public class PurchaseTests : GameTest
 			Assert.Equal(text, Intent.lastText);
 		}
 		Assert.Equal("achievement", SMonoBehaviour<PopupInit>.Instance.shareType);
+		Engine.Run(6f);
+		Assert.Equal(chips + int.Parse(Server.GetBind("shareChip", 0)), User.chip);
+		Tap(S + "ShareBoost");
+		Tap("PopupInit/Popup/Button");
+		Engine.Run(6f);
+		Assert.Equal(chips + int.Parse(Server.GetBind("shareChip", 0)), User.chip);	// 一度だけ
 	}
 
 	[Fact]

@@ -32,7 +32,7 @@ public class AutoProdAdd : MonoBehaviour
 
 		string[] mes = new string[4];
 		mes[0] = DM.TableProdAt(key)[1].Split('|')[0];
-		mes[1] = string.Format(DM.tableSomething["ItemPurchased"][2], double.Parse(DM.TableProdAt(key)[3]).ToString("N0"), DM.TableProdAt(key)[2]);
+		mes[1] = string.Format(DM.tableSomething["ItemOpenText"][1], double.Parse(DM.TableProdAt(key)[3]).ToString("N0"), DM.TableProdAt(key)[2]);
 		mes[2] = string.Empty;
 		mes[3] = "buy";
 		SMonoBehaviour<PopupInit>.Instance.OnPopupUpdate(mes, "PurchaseScene/TuneUpItem/TuneUpItem/" + key + ".png", gameObject, 0);

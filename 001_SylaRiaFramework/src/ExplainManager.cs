@@ -18,8 +18,9 @@ public class ExplainManager : SMonoBehaviour<ExplainManager>, IRecieverMessage
 	int showing = -1;
 
 	void Awake(){
+		if(Memorizer.list.Count == 0) Memorizer.Load();	// DataManagerより先に起きた時
 		DontDestroyOnLoad(gameObject);	// ストーリーのレベルを越えて保つ。
-		// DataManager.SaveSaveDataが書くキー。MemorizerはDataManagerのAwakeで読み込み済み。
+		// DataManager.SaveSaveDataが書くキー。
 		for(int i = 0; i < isExplained.Length; i++){
 			isExplained[i] = Memorizer.GetString("Explained" + i) == "true";
 		}

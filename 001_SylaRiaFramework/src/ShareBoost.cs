@@ -74,6 +74,7 @@ public class ShareBoost : MonoBehaviour
 			}
 		}
 		SM.PlaySE(1);
+		Invoke("DelayPresent", delayPresentTime);
 	}
 	void DelayPresent(){
 		// The marker file named by the server makes the share reward one-time, and it is written
