@@ -231,9 +231,12 @@ public class StubServers
 		return EncryptUtility.EncryptSHA1(EncryptUtility.EncryptMD5(payload) + middle + minute + SALT);
 	}
 
-	static bool Signed(string payload, string key, string middle, long now)
+	// 1分前の鍵も受ける。その時は now を1分戻し、返事もクライアントの分で署名する。
+	static bool Signed(string payload, string key, string middle, ref long now)
 	{
-		return payload != null && (key == PublicKey(payload, middle, now / 60) || key == PublicKey(payload, middle, now / 60 - 1));
+		if (payload != null && key == PublicKey(payload, middle, now / 60 - 1))
+			now -= 60;
+		return payload != null && key == PublicKey(payload, middle, now / 60);
 	}
 
 	/// <summary>1行目 EncodePayload 形式の JSON、2行目その公開鍵。</summary>
@@ -289,7 +292,7 @@ public class StubServers
 				string email = Str(p, "email_id"), pw = Str(p, "email_pw");
 				if (!Valid(email, "email") || !Valid(pw, "password"))
 					return Fail(1, now);
-				if (!Signed(data, key, email.Substring(0, 4) + pw.Substring(1, 2), now))
+				if (!Signed(data, key, email.Substring(0, 4) + pw.Substring(1, 2), ref now))
 					return Fail(2, now);
 				Account a;
 				accounts.TryGetValue(email, out a);
@@ -310,7 +313,7 @@ public class StubServers
 			string mid = uid.Substring(2, 4) + sid;
 			switch (name) {
 			case "game_login.php": {
-				if (!Signed(data, key, mid, now))
+				if (!Signed(data, key, mid, ref now))
 					return Fail(2, now);
 				if (acc == null)
 					return Fail(3, now);
@@ -324,7 +327,7 @@ public class StubServers
 				int.TryParse(Str(p, "reward_id"), out rewardId);
 				int.TryParse(Str(p, "input_chip"), out chip);
 				string reason = Str(p, "reason") ?? string.Empty;
-				if (!Signed(data, key, mid + (rewardId / 3) + reason + (Math.Abs(chip) / 8), now))
+				if (!Signed(data, key, mid + (rewardId / 3) + reason + (Math.Abs(chip) / 8), ref now))
 					return Fail(2, now);
 				if (acc == null)
 					return Fail(3, now);
@@ -338,7 +341,7 @@ public class StubServers
 				return Reply(new Dictionary<string, object> { { "error_code", "0" } }, uid.Substring(2, 4), now);
 			}
 			case "reward_verify.php": {
-				if (!Signed(data, key, mid, now))
+				if (!Signed(data, key, mid, ref now))
 					return Fail(2, now);
 				if (acc == null)
 					return Fail(3, now);
