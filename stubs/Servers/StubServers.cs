@@ -234,9 +234,11 @@ public class StubServers
 	// 1分前の鍵も受ける。その時は now を1分戻し、返事もクライアントの分で署名する。
 	static bool Signed(string payload, string key, string middle, ref long now)
 	{
-		if (payload != null && key == PublicKey(payload, middle, now / 60 - 1))
+		if (payload == null)
+			return false;
+		if (key == PublicKey(payload, middle, now / 60 - 1))
 			now -= 60;
-		return payload != null && key == PublicKey(payload, middle, now / 60);
+		return key == PublicKey(payload, middle, now / 60);
 	}
 
 	/// <summary>1行目 EncodePayload 形式の JSON、2行目その公開鍵。</summary>

@@ -142,7 +142,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>プレハブは、ルートのオブジェクト "Resources" の下にあるオブジェクト（非アクティブも含む）。
-	/// 絵は無いので、Sprite を求められて何も無ければ、パスを名前にした空の Sprite を返す。</summary>
+	/// 絵と音は無いので、Sprite か AudioClip を求められて何も無ければ、パスを名前にした空のものを返す。</summary>
 	public static class Resources
 	{
 		internal static readonly Dictionary<string, Object> placeholders = new Dictionary<string, Object>();
@@ -153,10 +153,12 @@ namespace UnityEngine
 		{
 			GameObject go = Engine.Find("Resources/" + path);
 			T found = go == null ? null : As<T>(go);
-			if (found == null && (typeof(T) == typeof(Sprite) || typeof(T) == typeof(AudioClip))) {	// 無い絵と音は空の代わり
+			if (found == null && (typeof(T) == typeof(Sprite) || typeof(T) == typeof(AudioClip))) {
 				Object s;
-				if (!placeholders.TryGetValue(path, out s))
-					placeholders[path] = s = typeof(T) == typeof(Sprite) ? (Object)new Sprite { name = path } : new AudioClip { name = path };
+				if (!placeholders.TryGetValue(path, out s)) {
+					placeholders[path] = s = (Object)Activator.CreateInstance(typeof(T));
+					s.name = path;
+				}
 				return (T)s;
 			}
 			return found;
