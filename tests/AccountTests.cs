@@ -44,7 +44,9 @@ public class AccountTests : GameTest
 	public void AGoodSignUpLogsIn()
 	{
 		CommonUIDManager CUM = StartAccounts();
+		long before = CUM.gameTime;
 		Engine.Run(180f);	// 代役のサーバーの時計もフレーム時間で進む
+		Assert.InRange(CUM.gameTime - before, 179, 180);	// 秒の端数を落とさない
 		SignUp(NewEmail(), "abc12345");
 
 		Assert.True(Engine.RunUntil(() => CUM.logined, 10f));
@@ -75,6 +77,23 @@ public class AccountTests : GameTest
 		ServerManager.instance.ChipAPI("test", 0, delegate(bool res) { read = res; });
 		Assert.True(Engine.RunUntil(() => read, 10f));
 		Assert.Equal(before - 20, User.chip);
+	}
+
+	[Fact]
+	public void ASignUpThatCannotReachTheServerShowsTheErrorDialog()
+	{
+		CommonUIDManager CUM = StartAccounts();
+		string server = Environment.GetEnvironmentVariable("SYLARIA_SERVER");
+		Environment.SetEnvironmentVariable("SYLARIA_SERVER", "http://127.0.0.1:9");
+		try {
+			SignUp(NewEmail(), "abc12345");
+			Engine.RunUntil(() => ServerManager.instance.isShowError, 10f);
+		} finally {
+			Environment.SetEnvironmentVariable("SYLARIA_SERVER", server);
+		}
+
+		Assert.False(CUM.logined);
+		Assert.Contains("接続エラー", Show("DialogManager"));
 	}
 
 	[Fact]

@@ -29,16 +29,6 @@ public class AdTests : GameTest
 			Server.binds["banner_rate_jp_" + names[i]] = rates[i];
 	}
 
-	// What the stand-in SDKs log (Debug.Log goes to the console).
-	static string Log(Action action)
-	{
-		TextWriter old = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try { action(); } finally { Console.SetOut(old); }
-		return log.ToString();
-	}
-
 	// Closes the last interstitial, waits out the 5 s cooldown, triggers; type's AdMob ad shows only
 	// after delay_inter_time (0.5 s).
 	void Inter(string type, Action trigger)
@@ -132,6 +122,13 @@ public class AdTests : GameTest
 		Assert.False(AD_AdMob.ins.isInterstitialShow);
 
 		TotalProdInter(DM);	// another type keeps its own count
+
+		AdManager.ins.baseTime = AdManager.ins.gameTime = 0;	// as before the time server answers
+		Run("send AdManager/Close OnTouch\nrun 5");
+		AdManager.ins.ShowInterstitial("tap_inter");
+		Run("run 0.6");
+		Assert.False(AD_AdMob.ins.isInterstitialShow);
+		Assert.False(PlayerPrefs.HasKey("oldtime_tap"));
 	}
 
 	[Fact]
@@ -197,6 +194,7 @@ public class AdTests : GameTest
 		Run("send CARewardManager OnClose\nrun 0.5");
 		Assert.False(Engine.Find("CARewardManager/BackApp").activeSelf);
 		Assert.Null(Engine.Find("WebViewObject"));
+		Assert.True(AD_AdMob.ins.isBannerShow);
 		Run("pause\nresume\nrun 1");
 		Assert.True(AD_AdMob.ins.isBannerShow);
 	}

@@ -179,6 +179,7 @@ public class EnemyTests : GameTest
 		DataManager dm = StartGame();
 		dm.achievement["Enemy0"] = 1;
 		dm.achievement["touchProd0"] = 1;
+		dm.achievement["story0"] = 0;	// one section after the enemies
 		Run(Achievements + "run 0.5");
 		Assert.NotNull(Engine.Find("StatusScene/Achievement/Enemy0/Enemy0"));
 		Assert.NotNull(Engine.Find("StatusScene/Achievement/touchProd0/AchieveButton"));
@@ -186,6 +187,11 @@ public class EnemyTests : GameTest
 		Run("send StatusScene/Achievement/Enemy0/AchieveButton OnTouch");
 		Assert.Equal("カラス", Text("PopupInit/Popup/Title"));
 		Assert.Equal("achievement", SMonoBehaviour<PopupInit>.Instance.shareType);
+
+		float y = Engine.Find("StatusScene/Achievement/touchProd0/AchieveButton").GetComponent<CommonSetting>().y;
+		dm.achievement["touchProd1"] = 1;	// the rebuild keeps the section where it was
+		Run("run 0.1");
+		Assert.Equal(y, Engine.Find("StatusScene/Achievement/touchProd0/AchieveButton").GetComponent<CommonSetting>().y);
 	}
 
 	[Fact]

@@ -54,6 +54,9 @@ public class FormatTests
 		Assert.Equal("a@b.example", back["email"]);
 		Assert.Equal("12", back["chip"]);
 		Assert.Null(EncryptUtility.DecodePayload("not base64!"));
+
+		string secret = EncryptUtility.EncryptRJ256("セーブ 42", EncryptUtility.sKy, EncryptUtility.sIV);
+		Assert.Equal("セーブ 42", EncryptUtility.DecryptRJ256(secret, EncryptUtility.sKy, EncryptUtility.sIV));
 	}
 
 	[Fact]

@@ -41,11 +41,18 @@ public abstract class GameTest : IDisposable
 		return Output.ToString().Substring(start);
 	}
 
-	/// <summary>
-	/// The game's start: the stand-in servers, level Main with the managers and ad plug-ins,
-	/// then frames until DataManager has loaded the tables.
-	/// </summary>
-	protected DataManager StartGame()
+	// What the game and the stand-in SDKs log (Debug.Log goes to the console).
+	protected static string Log(Action action)
+	{
+		TextWriter old = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try { action(); } finally { Console.SetOut(old); }
+		return log.ToString();
+	}
+
+	/// <summary>The stand-in servers, started once for all tests.</summary>
+	protected static void StartServers()
 	{
 		if (servers == null) {
 			string root = AppDomain.CurrentDomain.BaseDirectory;
@@ -54,6 +61,15 @@ public abstract class GameTest : IDisposable
 			servers = StubServers.Start(Environment.GetEnvironmentVariable("SYLARIA_SERVER"), Path.Combine(root, "data"));
 			servers.Clock = () => start.AddSeconds(Time.realtimeSinceStartup);
 		}
+	}
+
+	/// <summary>
+	/// The game's start: the stand-in servers, level Main with the managers and ad plug-ins,
+	/// then frames until DataManager has loaded the tables.
+	/// </summary>
+	protected DataManager StartGame()
+	{
+		StartServers();
 		Run("level Main\nnew GameManager DataManager AdManager AD_AdMob AD_AMoAdManager AD_NoahManager AdstirVideoReward");
 		DataManager DM = SMonoBehaviour<DataManager>.Instance;
 		Assert.True(Engine.RunUntil(() => DM.isLoadedAll, 30f));

@@ -123,6 +123,10 @@ public class PurchaseTests : GameTest
 		DM.autoprodNum["AutoProd0"] = 10;
 		Engine.Run(0.1f);
 		Assert.Equal(1, Item("AutoProd0UP1").status);
+
+		DM.itemStatus["AutoProd0UP2"] = 4;	// shown and closed: opens again while producers are owned
+		Engine.Run(0.1f);
+		Assert.Equal(0, DM.itemStatus["AutoProd0UP2"]);
 	}
 
 	[Fact]

@@ -34,6 +34,14 @@ public class SceneScriptTests : GameTest
 	}
 
 	[Fact]
+	public void ANestedSpriteFollowsItsParentsPath()
+	{
+		StartGame();
+		Run("new ProdScene/Stage/Moon SpriteRenderer SpriteSetting\nnew ProdScene/Stage SpriteSetting\nrun 0.5");
+		Assert.Equal("ProdScene/ProdScene/Stage/Moon.png", Engine.Find("ProdScene/Stage/Moon").GetComponent<SpriteSetting>().path);
+	}
+
+	[Fact]
 	public void TheIndicatorAnimatesOnlyWhileInUse()
 	{
 		Run("new Ind Indicator\n" +

@@ -14,4 +14,24 @@ public class StartTests : GameTest
 		Assert.Equal("touchProd0", DM.TouchprodName);
 		Assert.NotEqual(string.Empty, Server.GetBind("banner_ad_switching_seconds"));
 	}
+
+	[Fact]
+	public void ATableThatFailsToLoadLeavesTheGameUnloaded()
+	{
+		string server = System.Environment.GetEnvironmentVariable("SYLARIA_SERVER");
+		StartServers();
+		Run("level Main\nnew GameManager DataManager AutoSave");
+		Assert.True(Engine.RunUntil(() => ServerManager.instance.isServerInited, 10f));
+		System.Environment.SetEnvironmentVariable("SYLARIA_SERVER", "http://127.0.0.1:9");	// the tables fail
+		string log;
+		try {
+			log = Log(() => Engine.Run(61f));	// past AutoSave's minute
+		} finally {
+			System.Environment.SetEnvironmentVariable("SYLARIA_SERVER", server);
+		}
+
+		Assert.True(ServerManager.instance.isShowError);
+		Assert.False(SMonoBehaviour<DataManager>.Instance.isLoadedAll);
+		Assert.DoesNotContain("Exception", log);
+	}
 }

@@ -64,6 +64,7 @@ public class Achievement : MonoBehaviour {
 	  int       cnt    = -1;
 	  int    firstPut =  0;
 	  int nowType = 0;
+	  oldType = 0;
       foreach(KeyValuePair<string, int> pair in DM.achievement) {cnt ++;
 	if( pair.Value == 0 ) continue;
 
@@ -123,6 +124,7 @@ public class Achievement : MonoBehaviour {
   // The border is placed 130 below the last row's top edge, and is shown only when the server flag
   // is "1".
   if(SylaRiaFramework.Server.GetBind("is_login_button", 0) == "1") {
+	LoginBorder.SetActive(true);
 	LoginBorder.GetComponent<CommonSetting>().x = 30;
 	LoginBorder.GetComponent<CommonSetting>().y = statY + putHeight * ((firstPut-1)/OneColumn) + 130;
 	LoginBorder.GetComponent<CommonSetting>().z = putDepth;

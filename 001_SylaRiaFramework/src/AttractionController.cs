@@ -37,7 +37,7 @@ public class AttractionController : MonoBehaviour {
 			useObjList.Add(OBJ_IAB);
 		}
 
-		if(oldCount == useObjList.Count)
+		if(oldCount == useObjList.Count && useObjList.TrueForAll(obj => obj.activeSelf))
 			return;
 		oldCount = useObjList.Count;
 

@@ -13,6 +13,7 @@ public class AutoSave : MonoBehaviour {
 		DontDestroyOnLoad(this.gameObject);
 	}
 	void Update () {
+		if(!SMonoBehaviour<DataManager>.Instance.isLoadedAll) return;
 		timer += Time.deltaTime;
 
 		if(timer >= time){

@@ -63,7 +63,7 @@ public class EnemyTemplate : MonoBehaviour
             yield return new WaitForSeconds(0.1f);
         
         // Column 8 lists weapons separated by spaces.
-        weakWeapon = DM.TableEnemyAt(gameObject.name)[8].Split(' ');
+        weakWeapon = DM.TableEnemyAt(gameObject.name)[8].Split(new char[] {' '}, System.StringSplitOptions.RemoveEmptyEntries);
 
         if(weakWeapon.Length == 0)
         {

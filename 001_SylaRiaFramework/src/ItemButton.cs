@@ -359,7 +359,7 @@ public class ItemButton : MonoBehaviour {
 	LoadData();
     SM.PlaySE(1);
 	transform.parent.transform.parent.GetComponent<TuneUpItem>().PutItemButton();
-	SMonoBehaviour<PopupInit>.Instance.OnClose(false);
+	if(type != 4) SMonoBehaviour<PopupInit>.Instance.OnClose(false);
 
     }
   }

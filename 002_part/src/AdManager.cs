@@ -236,6 +236,7 @@ public class AdManager : MonoBehaviour, IRecieverMessage {
 			if(minRange <= rnd && rnd < maxRange){
 				selectAdInter = i;
 				selectAdInterType = sType;
+				float.TryParse(SylaRiaFramework.Server.GetBind("delay_inter_time"), out delayInter);
 				if(delayInter<=0)delayInter = 0.1f;
 				IndicatorManager.instance.Show(this.gameObject);
 				break;
@@ -404,9 +405,9 @@ public class AdManager : MonoBehaviour, IRecieverMessage {
 		long.TryParse(UNIX_EPOCH.AddSeconds(gameTime).ToString("yyyyMMddHHmmss"), out nowTime);
 		long.TryParse(UNIX_EPOCH.AddSeconds(nextAccessTime).ToString("yyyyMMddHHmmss"), out nXtTime);
 
-		// Both values are yyyyMMddHHmmss numbers taken from the epoch plus seconds. gameTime is 0
-		// until the time server answers, and a prefs time of 0 still makes a valid non-zero stamp.
-		if(nowTime == 0 || nXtTime == 0) {
+		// Both values are yyyyMMddHHmmss numbers taken from the epoch plus seconds. baseTime is 0
+		// until the time server answers, and nothing is checked or stored before that.
+		if(baseTime == 0 || nowTime == 0 || nXtTime == 0) {
 			Debug.LogError("データの取得に失敗");
 			return;
 		}
@@ -501,7 +502,8 @@ public class AdManager : MonoBehaviour, IRecieverMessage {
 		// isInited becomes true only through the callback, which fires when the start interstitial
 		// is skipped, suppressed or closed.
 		ins.ShowInterstitial("start_inter", ()=>{isInited = true;});
-		int.TryParse(SylaRiaFramework.Server.GetBind("tap_interstitial_cnt"), out tap_interstitial_cnt);
+		int tapInterCnt;
+		if(int.TryParse(SylaRiaFramework.Server.GetBind("tap_interstitial_cnt"), out tapInterCnt)) tap_interstitial_cnt = tapInterCnt;
 		careward_key = SylaRiaFramework.Server.GetBind("careward_key");
 		tapjoy_stage_cpe = SylaRiaFramework.Server.GetBind("tapjoy_stage_cpe");
 
@@ -600,10 +602,10 @@ public class AdManager : MonoBehaviour, IRecieverMessage {
 
 	void SyncTimer () {
 		if(Time.realtimeSinceStartup - deviceTime >= 1f){
-			// Only whole seconds are added, but deviceTime is reset to now, so the fraction is
-			// lost on each step. For example, 1.7s advances gameTime by 1.
+			// Only whole seconds are added, and deviceTime moves by the same, so the fraction is
+			// kept for the next step. For example, 1.7s advances gameTime by 1 and leaves 0.7s.
 			gameTime += (long)(UnityEngine.Time.realtimeSinceStartup - deviceTime);
-			deviceTime = Time.realtimeSinceStartup;
+			deviceTime += (long)(Time.realtimeSinceStartup - deviceTime);
 		}
 	}
 	

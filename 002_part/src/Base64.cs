@@ -54,7 +54,7 @@ public static class Base64
             return s;
         }
         if (strs[strs.Length - 1] == key0 + key.ToString() + key1) {
-            return s.Replace(strs[strs.Length-1], string.Empty);
+            return s.Replace("\n" + strs[strs.Length-1], string.Empty);
         }
         SaveDataCheckManager.error = true;
         return string.Empty;

@@ -9,7 +9,9 @@ public class ButtonUtility : MonoBehaviour
 	/// </summary>
 	static bool isFirstTap = false;
 	public static bool IsFirstTap() {
-		return isFirstTap;
+		bool tapped = isFirstTap;
+		isFirstTap = false;
+		return tapped;
 	}
 
 	public static string GetObjPath(string message) {

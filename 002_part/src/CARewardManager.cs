@@ -85,6 +85,9 @@ public class CARewardManager : MonoBehaviour {
 		if (w != null) {
 			Destroy(w.gameObject);
 		}
+		if (AdManager.ins != null){
+			AdManager.ins.ResumeShowingBanner();	//広告再表示
+		}
 	}
 
 	/// <summary>

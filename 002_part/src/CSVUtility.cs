@@ -11,7 +11,7 @@ public static class CSVUtility
             for ( int i=0;i<ss.Length;i++ ) {
                 if ( skiprow > i) continue;
                 int idx = ss[i].IndexOf(","[0]);
-                if ( idx == -1 ) continue;
+                if ( idx == -1 || data.ContainsKey(ss[i].Substring(0,idx)) ) continue;
                 data.Add(ss[i].Substring(0,idx) , ss[i].Substring(idx+1));
             }   
         }
@@ -19,7 +19,7 @@ public static class CSVUtility
             for ( int i=0;i<ss.Length;i++ ) {
                 if ( skiprow > i) continue;
                 string[] kv = ss[i].Split(","[0]);
-                if ( kv.Length < 2 || kv[0] == string.Empty ) continue;
+                if ( kv.Length <= column || kv[0] == string.Empty || data.ContainsKey(kv[0]) ) continue;
                 data.Add(kv[0],kv[column]);
             }
         }
@@ -31,6 +31,7 @@ public static class CSVUtility
         for ( int i=0;i<ss.Length;i++ ) {
             if ( skiprow > i) continue;
             string[] ssall = ss[i].Split(","[0]);
+            if ( data.ContainsKey(ssall[0]) ) continue;
             data.Add(ssall[0],ssall);
         }
         return data;

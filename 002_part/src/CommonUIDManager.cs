@@ -132,6 +132,7 @@ public class CommonUIDManager : MonoBehaviour
             }
             builder.AppendLine("err:" + req.www.error);
             Debug.LogError(builder.ToString());
+            ServerManager.instance.ServerErrorDialog();
 
             req.www.Dispose();
             requestQueue.RemoveAt(0);
@@ -161,7 +162,7 @@ public class CommonUIDManager : MonoBehaviour
         // Gametime synk
         if ( Time.realtimeSinceStartup - deviceTime >= 1 ) {
             gameTime += (long) ( Time.realtimeSinceStartup - deviceTime );
-            deviceTime = Time.realtimeSinceStartup;
+            deviceTime += (long) ( Time.realtimeSinceStartup - deviceTime );
         }
 
         // request for each frame

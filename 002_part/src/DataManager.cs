@@ -381,6 +381,7 @@ public class DataManager : SMonoBehaviour<DataManager>
 		
 		//時間計測の前にタイトルをロード
 		yield return StartCoroutine(LoadTable());
+		if(tableSomething.Count == 0) yield break;
 		
 		isLoadedAll = true;
 		
@@ -436,6 +437,7 @@ public class DataManager : SMonoBehaviour<DataManager>
 		
 		if (www.error != null) {
 			Debug.Log(www.error);
+			yield break;
 		}//end if
 		
 		firstProdTime = www.text;
@@ -640,8 +642,7 @@ public class DataManager : SMonoBehaviour<DataManager>
 					}
 				}
 				
-				// Here autoprodNum is looked up with the full item key, not the shortened one.
-				if(statusLevel == 4 && autoprodNum[item.Key] > 0){
+				if(statusLevel == 4 && autoprodNum[item.Key.Substring(0,item.Key.Length-3)] > 0){
 					//表示し終わったパーツタイプのもので個数が１以上あったら
 					//再度レベルを０にしてあげる。
 					statusLevel = 0;
@@ -688,8 +689,8 @@ public class DataManager : SMonoBehaviour<DataManager>
 				yield return www;
 				if (www.error != null) {
 					Debug.Log("aaaaaaaa:" + path + file + ":"+ www.error);
-					// Stops at the first file that fails. The rest are not loaded, but isLoadedAll
-					// is still set afterward by Init.
+					// Stops at the first file that fails. The rest are not loaded, and Init stops
+					// before isLoadedAll is set.
 					ShowNetworkError();
 					yield break;
 				}//end if
@@ -1174,7 +1175,7 @@ public class DataManager : SMonoBehaviour<DataManager>
 			if(int.TryParse(Server.GetBind("debug_" + item.Key + "_buy_cnt", 0), out buy_cnt)
 				&& autoprodNum[item.Key] >= buy_cnt){
 				//買われた個数が制限数より多かったら、debugの時はスピードアップ
-				double.TryParse(Server.GetBind("debug_" + item.Key + "_ex_speed_rate", 0), out rate);
+				if(!double.TryParse(Server.GetBind("debug_" + item.Key + "_ex_speed_rate", 0), out rate)) rate = 1.0f;
 
             }
             

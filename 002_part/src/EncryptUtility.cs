@@ -89,7 +89,11 @@ public static class EncryptUtility
         if (!Regex.IsMatch(s, @"^[A-Za-z0-9/+]*=*$"))
             return string.Empty;
 
-        return encoding.GetString(Convert.FromBase64String(s));
+        try {
+            return encoding.GetString(Convert.FromBase64String(s));
+        } catch (FormatException) {
+            return string.Empty;
+        }
     }
 
     public static string EncodePayload(Dictionary<string, string> d)
@@ -171,9 +175,10 @@ public static class EncryptUtility
 		MemoryStream msDecrypt = new System.IO.MemoryStream(encryptedBytes);
 		CryptoStream csDecrypt = new CryptoStream(msDecrypt, decryptor, CryptoStreamMode.Read);
 		
-		csDecrypt.Read(fromEncrypt, 0, fromEncrypt.Length );
+		int total = 0, read;
+		while ((read = csDecrypt.Read(fromEncrypt, total, fromEncrypt.Length - total)) > 0) total += read;
 		
-		return System.Text.Encoding.UTF8.GetString(fromEncrypt);
+		return System.Text.Encoding.UTF8.GetString(fromEncrypt, 0, total);
 	}
 
 

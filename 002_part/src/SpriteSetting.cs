@@ -23,6 +23,7 @@ public class SpriteSetting : SMonoBehaviour<SpriteSetting> {
         if ((isCommonSprite || isDynamicSprite) == false) {
             if (transform.parent != null) {
                 if (transform.parent.GetComponent<SpriteSetting>() != null) {
+                    while (string.IsNullOrEmpty(transform.parent.GetComponent<SpriteSetting>().path)) yield return null;
                     path = transform.parent.GetComponent<SpriteSetting>().path;
                     if (path.IndexOf(".png") >= 0) {
                         path = path.Substring(0, path.Length - 4) + "/" + gameObject.name + ".png";
@@ -39,7 +40,7 @@ public class SpriteSetting : SMonoBehaviour<SpriteSetting> {
                     ) {
                         path = "CommonScene/" + transform.parent.gameObject.name + "/" + gameObject.name + ".png";
                     } else if (transform.parent.gameObject.name == "EnemyManager") {
-                        path += "ProdScene/" + transform.parent.gameObject.name + "/" + gameObject.name + ".png";
+                        path = "ProdScene/" + transform.parent.gameObject.name + "/" + gameObject.name + ".png";
                     } else {
                         path = SC.nowScene.name + "/" + transform.parent.gameObject.name + "/" + gameObject.name + ".png";
                     }
