@@ -83,14 +83,10 @@ public class AccountTests : GameTest
 	public void ASignUpThatCannotReachTheServerShowsTheErrorDialog()
 	{
 		CommonUIDManager CUM = StartAccounts();
-		string server = Environment.GetEnvironmentVariable("SYLARIA_SERVER");
-		Environment.SetEnvironmentVariable("SYLARIA_SERVER", "http://127.0.0.1:9");
-		try {
+		Unreachable(() => {
 			SignUp(NewEmail(), "abc12345");
 			Engine.RunUntil(() => ServerManager.instance.isShowError, 10f);
-		} finally {
-			Environment.SetEnvironmentVariable("SYLARIA_SERVER", server);
-		}
+		});
 
 		Assert.False(CUM.logined);
 		Assert.Contains("接続エラー", Show("DialogManager"));
@@ -118,15 +114,11 @@ public class AccountTests : GameTest
 	[Fact]
 	public void WithTheServerUnreachableTheErrorDialogShowsOnce()
 	{
-		string server = Environment.GetEnvironmentVariable("SYLARIA_SERVER");
-		Environment.SetEnvironmentVariable("SYLARIA_SERVER", "http://127.0.0.1:9");
-		try {
+		Unreachable(() => {
 			Run("level Main\nnew GameManager DataManager AdManager AD_AdMob AD_AMoAdManager AD_NoahManager AdstirVideoReward");
 			Engine.RunUntil(() => ServerManager.instance.isShowError, 10f);
 			Engine.Run(3f);
-		} finally {
-			Environment.SetEnvironmentVariable("SYLARIA_SERVER", server);
-		}
+		});
 
 		Assert.False(SMonoBehaviour<DataManager>.Instance.isLoadedAll);
 		Assert.Single(DialogManager.instance.GetComponentsInChildren<RecieverButton>(true));

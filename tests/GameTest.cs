@@ -51,6 +51,14 @@ public abstract class GameTest : IDisposable
 		return log.ToString();
 	}
 
+	/// <summary>Runs action with every request going to a closed port, as when the server can't be reached.</summary>
+	protected static void Unreachable(Action action)
+	{
+		string server = Environment.GetEnvironmentVariable("SYLARIA_SERVER");
+		Environment.SetEnvironmentVariable("SYLARIA_SERVER", "http://127.0.0.1:9");
+		try { action(); } finally { Environment.SetEnvironmentVariable("SYLARIA_SERVER", server); }
+	}
+
 	/// <summary>The stand-in servers, started once for all tests.</summary>
 	protected static void StartServers()
 	{

@@ -18,17 +18,11 @@ public class StartTests : GameTest
 	[Fact]
 	public void ATableThatFailsToLoadLeavesTheGameUnloaded()
 	{
-		string server = System.Environment.GetEnvironmentVariable("SYLARIA_SERVER");
 		StartServers();
 		Run("level Main\nnew GameManager DataManager AutoSave");
 		Assert.True(Engine.RunUntil(() => ServerManager.instance.isServerInited, 10f));
-		System.Environment.SetEnvironmentVariable("SYLARIA_SERVER", "http://127.0.0.1:9");	// the tables fail
-		string log;
-		try {
-			log = Log(() => Engine.Run(61f));	// past AutoSave's minute
-		} finally {
-			System.Environment.SetEnvironmentVariable("SYLARIA_SERVER", server);
-		}
+		string log = null;
+		Unreachable(() => log = Log(() => Engine.Run(61f)));	// the tables fail; past AutoSave's minute
 
 		Assert.True(ServerManager.instance.isShowError);
 		Assert.False(SMonoBehaviour<DataManager>.Instance.isLoadedAll);
