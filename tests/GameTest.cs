@@ -63,7 +63,7 @@ public abstract class GameTest : IDisposable
 	protected static void StartServers()
 	{
 		if (servers == null) {
-			string root = AppDomain.CurrentDomain.BaseDirectory;
+			string root = Path.GetDirectoryName(typeof(GameTest).Assembly.Location);
 			while (!File.Exists(Path.Combine(root, "Game.csproj")))
 				root = Path.GetDirectoryName(root.TrimEnd('/'));
 			servers = StubServers.Start(Environment.GetEnvironmentVariable("SYLARIA_SERVER"), Path.Combine(root, "data"));
