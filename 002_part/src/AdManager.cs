@@ -604,8 +604,9 @@ public class AdManager : MonoBehaviour, IRecieverMessage {
 		if(Time.realtimeSinceStartup - deviceTime >= 1f){
 			// Only whole seconds are added, and deviceTime moves by the same, so the fraction is
 			// kept for the next step. For example, 1.7s advances gameTime by 1 and leaves 0.7s.
-			gameTime += (long)(UnityEngine.Time.realtimeSinceStartup - deviceTime);
-			deviceTime += (long)(Time.realtimeSinceStartup - deviceTime);
+			long elapsed = (long)(UnityEngine.Time.realtimeSinceStartup - deviceTime);
+			gameTime += elapsed;
+			deviceTime += elapsed;
 		}
 	}
 	

@@ -161,8 +161,9 @@ public class CommonUIDManager : MonoBehaviour
     {
         // Gametime synk
         if ( Time.realtimeSinceStartup - deviceTime >= 1 ) {
-            gameTime += (long) ( Time.realtimeSinceStartup - deviceTime );
-            deviceTime += (long) ( Time.realtimeSinceStartup - deviceTime );
+            long elapsed = (long) ( Time.realtimeSinceStartup - deviceTime );
+            gameTime += elapsed;
+            deviceTime += elapsed;
         }
 
         // request for each frame
