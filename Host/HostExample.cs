@@ -1,4 +1,4 @@
-// Host example: plays Unity's part for the scripts (GAPS.md §5). `Host [--servers] [FILE]` reads
+// Host example: plays Unity's part for the scripts. `Host [--servers] [FILE]` reads
 // commands, one a line (`#` starts a comment), that build the scene, run frames, deliver taps
 // and print what is shown; --servers starts the stand-in servers in this process first.
 using System;

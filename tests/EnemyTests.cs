@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Enemies, the enemy log, the status screen, achievements and the story (issue 6).
+/// Enemies, the enemy log, the status screen, achievements and the story.
 /// </summary>
 public class EnemyTests : GameTest
 {
