@@ -421,7 +421,7 @@ public class DataManager : SMonoBehaviour<DataManager>
 		string title = "接続エラー";
 		string mes = string.Empty;
 		mes += "このアプリはネットワークに接続する必要があります。\n";
-		mes += "今一度ネットワーク環境をお確かめの上、アプリを再起動してください。";;
+		mes += "今一度ネットワーク環境をお確かめの上、アプリを再起動してください。";
 		
 		DialogManager.instance.ShowSubmitDialog(
 			title, mes, delegate(bool b){
@@ -483,8 +483,8 @@ public class DataManager : SMonoBehaviour<DataManager>
 				AdManager.ins.OnShowTotalProdInter = () => {
 					var total_prod_inter = AdManager.ins.GetTotalProdAfterShowInter();
 					if (total_prod_inter < double.MaxValue) {
-						var cur_dtemp_frab = Util.CreateGameObject("Lib/EnemyManager/DamageTemplate", "DamageTemplate", transform);
-						cur_dtemp_frab.SendMessage("Init" , new TextData{
+						var damageText = Util.CreateGameObject("Lib/EnemyManager/DamageTemplate", "DamageTemplate", transform);
+						damageText.SendMessage("Init" , new TextData{
 							color = Color.red,
 							pos = this.transform.position + new Vector3(0,0,-10),
 							mes = string.Format(Server.GetBind("total_prod_interstitial_mes", 0), total_prod_inter.ToString("N0"))
@@ -519,7 +519,7 @@ public class DataManager : SMonoBehaviour<DataManager>
 			OnTouch();
 		}
 
-		CheckAnnotaion();
+		CheckAnnotation();
 	}
 
 	void OnTouch(){
@@ -536,9 +536,9 @@ public class DataManager : SMonoBehaviour<DataManager>
 
 		if(SMonoBehaviour<SceneCreator>.Instance.nowScene.name == "ProdScene") {
 			//ダメージテキストの作成。
-			GameObject dtemp_frab = Util.CreateGameObject
+			GameObject damageText = Util.CreateGameObject
 				("Lib/EnemyManager/DamageTemplate","DamageTemplate", transform);
-			dtemp_frab.SendMessage("Init" , new TextData{
+			damageText.SendMessage("Init" , new TextData{
 				color = Color.green,
 				pos = new Vector3(this.transform.position.x + Random.Range(-0.1f , 0.1f) + 0.5f , this.transform.position.y + 0.5f, this.transform.position.z),
 				mes = "+" + prod,
@@ -552,7 +552,7 @@ public class DataManager : SMonoBehaviour<DataManager>
 		}//end if
 	}
 
-	void CheckAnnotaion(){
+	void CheckAnnotation(){
 		//解禁アイテムのチェック・アノテーションのオン
 
 		foreach(var item in tableItem){
@@ -820,7 +820,7 @@ public class DataManager : SMonoBehaviour<DataManager>
 				NumberUtility.TryValues(Memorizer.GetString(KEY_ITEMSTATUS), out status);
 				int[] num;
 				NumberUtility.TryValues(Memorizer.GetString(KEY_ITEMNUM), out num);
-				bool[] an = NumberUtility.ToBools(Memorizer.GetString(KEY_ITEMANNOTATION));
+				bool[] annotations = NumberUtility.ToBools(Memorizer.GetString(KEY_ITEMANNOTATION));
 
 				int i = 0;
 				foreach(var item in tableItem){
@@ -832,7 +832,7 @@ public class DataManager : SMonoBehaviour<DataManager>
 					}else{
 						itemStatus.Add(item.Key, status[i]);
 						itemNum.Add(item.Key, num[i]);
-						itemAnnotation.Add(item.Key, an[i] ? "true" : "false");
+						itemAnnotation.Add(item.Key, annotations[i] ? "true" : "false");
 						i++;
 					}
 				}
@@ -912,26 +912,26 @@ public class DataManager : SMonoBehaviour<DataManager>
 				}
 				
 				// 最初から取得済みだったらフラグを立てる
-				int freeGotAda = 0;
-				int.TryParse(item.Value[3], out freeGotAda);
+				int achievementType = 0;
+				int.TryParse(item.Value[3], out achievementType);
 				// An achievement counts as already earned when column 3 is 0 or does not parse,
 				// and story0 is always earned.
-				if(freeGotAda == 0 || item.Key == "story0"){
+				if(achievementType == 0 || item.Key == "story0"){
 					achievement[item.Key] = 1;
 				}
 			}
 		}else{
 			if(Memorizer.HasKey(KEY_ACHIEVEMENT)){
-				bool[] ad = NumberUtility.ToBools(Memorizer.GetString(KEY_ACHIEVEMENT));
+				bool[] achieved = NumberUtility.ToBools(Memorizer.GetString(KEY_ACHIEVEMENT));
 
 				int i = 0;
 				foreach(var item in tableAchievement){
 					
 					//アイテム状態が変更されていなかったら最小レベルで開始する。
-					if(ad.Length <= i){
+					if(achieved.Length <= i){
 						achievement.Add(item.Key, 0);
 					}else{
-						achievement.Add(item.Key, ad[i] ? 1 : 0);
+						achievement.Add(item.Key, achieved[i] ? 1 : 0);
 						i++;
 					}
 				}
@@ -939,9 +939,9 @@ public class DataManager : SMonoBehaviour<DataManager>
 			}else{
 				//新規で取った場合
 				foreach(var item in tableAchievement){
-					int freeGotAda = 0;
-					int.TryParse(item.Value[3], out freeGotAda);
-					if(freeGotAda == 0 || item.Key == "story0"){
+					int achievementType = 0;
+					int.TryParse(item.Value[3], out achievementType);
+					if(achievementType == 0 || item.Key == "story0"){
 						achievement.Add(item.Key, 1);
 					}else{
 						achievement.Add(item.Key, 0);
@@ -992,13 +992,13 @@ public class DataManager : SMonoBehaviour<DataManager>
 	public void SetAddProd(double value, bool isTouch = false){
 		//生産する。
 		double prevProd = this.prod;
-		double sumprod2 = this.sumprod;
-		double touch = this.touch;
-		double touchSumProd = this.touchSumProd;
+		double prevSumprod = this.sumprod;
+		double prevTouch = this.touch;
+		double newTouchSumProd = this.touchSumProd;
 		
 		sumprod += value;
-		if(sumprod < sumprod2) {
-			sumprod = sumprod2;
+		if(sumprod < prevSumprod) {
+			sumprod = prevSumprod;
 		}//end if
 		
 		prod += value;
@@ -1029,8 +1029,8 @@ public class DataManager : SMonoBehaviour<DataManager>
 		
 		if(isTouch){
 			this.touch += 1;
-			if(this.touch < touch) {
-				this.touch = touch;
+			if(this.touch < prevTouch) {
+				this.touch = prevTouch;
 			}//end if
 			
 			ReviewManager.instance.CheckPoint_Tap(this.touch);
@@ -1044,9 +1044,9 @@ public class DataManager : SMonoBehaviour<DataManager>
 			}
 			
 			// Only tapped production adds to touchSumProd.
-			touchSumProd += value;
-			if(this.touchSumProd < touchSumProd) {
-				this.touchSumProd = touchSumProd;
+			newTouchSumProd += value;
+			if(this.touchSumProd < newTouchSumProd) {
+				this.touchSumProd = newTouchSumProd;
 			}//end if
 		}
 	}
@@ -1071,11 +1071,11 @@ public class DataManager : SMonoBehaviour<DataManager>
 	/// </summary>
 	public void SetAddEnergy(float value){
 		
-		float energy = this.energy;
+		float prevEnergy = this.energy;
 		this.energy += value;
 		
-		if(this.energy < energy) {
-			this.energy = energy;
+		if(this.energy < prevEnergy) {
+			this.energy = prevEnergy;
 		}//end if
 		
 		if(this.energy > DEFAULT_ENERGY) {
@@ -1091,12 +1091,12 @@ public class DataManager : SMonoBehaviour<DataManager>
 		//体力を減らす。（主に被ダメージに使う）
 		if(!Global.isTwoParamater) return;
 		
-		float energy = this.energy;
+		float prevEnergy = this.energy;
 		
 		this.energy -= value;
 		
-		if(this.energy > energy) {
-			this.energy = energy;
+		if(this.energy > prevEnergy) {
+			this.energy = prevEnergy;
 		}//end if
 		
 		if(this.energy <= 0 && !isDead) {
@@ -1154,8 +1154,8 @@ public class DataManager : SMonoBehaviour<DataManager>
 	public void ResetSpeed(){
 		//課金ブースト込みのスピードを計算し、speedにセットする。
 
-		double prod = 0;
-		double num = 0.0f;
+		double unitProd = 0;
+		double speedRate = 0.0f;
 		double rate = 1.0f;
 		int buy_cnt = 0;
 
@@ -1165,8 +1165,8 @@ public class DataManager : SMonoBehaviour<DataManager>
 		if(autoprodSpeed == null) return;
 
 		foreach(var item in autoprodSpeed){
-			prod = double.Parse(TableProdAt(item.Key)[6]);
-			num = item.Value;
+			unitProd = double.Parse(TableProdAt(item.Key)[6]);
+			speedRate = item.Value;
 			rate = 1.0f;
 			buy_cnt = 0;
 
@@ -1181,7 +1181,7 @@ public class DataManager : SMonoBehaviour<DataManager>
             
 			// The speed is summed over all production rows. For example, a base of 2 from column
 			// 6, a saved speed of 1.5, 4 bought, rate 1 and exp_up 1 give 12 per second.
-			speed += prod * num 
+			speed += unitProd * speedRate 
 				* autoprodNum[item.Key] * rate
 				* (GV.GetDouble("exp_up") > 1.0f? GV.GetDouble("exp_up") : 1.0f);
 		}	
@@ -1196,11 +1196,11 @@ public class DataManager : SMonoBehaviour<DataManager>
 		//return 最新を０(最古を３)として、配列番号を返す。
 		
 		//最古ログから順に１つ上に繰り上げ
-		int num = enemyNameLog.Length;
+		int logCount = enemyNameLog.Length;
 		
-		if( num > 0){
+		if( logCount > 0){
 			// Walks from the end backward so each slot is copied before it is overwritten.
-			for(int i = num - 1; i>0 ;i--){
+			for(int i = logCount - 1; i>0 ;i--){
 				enemyNameLog[i] = enemyNameLog[i-1];
 				enemyStatusLog[i] = enemyStatusLog[i-1];
 				enemyDamageLog[i] = enemyDamageLog[i-1];
@@ -1510,15 +1510,15 @@ public class DataManager : SMonoBehaviour<DataManager>
 		int i = 0;
 		//  新しい処理
 		if(enemyNameLog.Length <= 0){
-			enemyNameLog = new string[4];
-			enemyStatusLog = new string[4];
-			enemyDamageLog = new float[4];
-			enemyDestroyLog = new double[4];
+			enemyNameLog = new string[MAX_ENEMYLOG];
+			enemyStatusLog = new string[MAX_ENEMYLOG];
+			enemyDamageLog = new float[MAX_ENEMYLOG];
+			enemyDestroyLog = new double[MAX_ENEMYLOG];
 		}
 		
 		if(SaveDataCheckManager.oldData){
 			// Old saves keep one key per log slot, built from the base key plus the index.
-			for(i = 0; i < 4; i++){
+			for(i = 0; i < MAX_ENEMYLOG; i++){
 			
 				string key = KEY_ENEMYLOG + i;
 				if(Memorizer.HasKey(key)){
@@ -1585,16 +1585,16 @@ public class DataManager : SMonoBehaviour<DataManager>
 	/// are skipped. Blank lines and rows with an empty first cell are dropped. When a key repeats,
 	/// the first row wins.
 	/// </summary>
-	public Dictionary<string, string[]> GetParseCheckedCSV(string con, int skipline, int needCellLength){
+	public Dictionary<string, string[]> GetParseCheckedCSV(string csvText, int skipline, int needCellLength){
 
 		// Counts the skipped lines. Once it reaches skipline, every line after that is parsed.
 		int skip = 0; //0から開始 スキップ分越えたら停止する。
 
-		string[] tl = con.Split("\n"[0]);
+		string[] lines = csvText.Split("\n"[0]);
 
 		Dictionary<string, string[]> tableData = new Dictionary<string, string[]>();
 	
-		foreach(string line in tl){
+		foreach(string line in lines){
 			
 			if( skip != skipline ){
 				skip++;
@@ -1607,26 +1607,25 @@ public class DataManager : SMonoBehaviour<DataManager>
 			
 			// Tabs count as separators only when finding the key and cell count. The stored row is
 			// split on commas alone.
-			string[] data = line.Replace("\t", ",").Split(","[0]);
+			string[] cells = line.Replace("\t", ",").Split(","[0]);
 
 
 			// Rows with a key already seen are ignored, so a later duplicate never overwrites an
 			// earlier row.
-			if( data[0] == string.Empty || tableData.ContainsKey(data[0])){
+			if( cells[0] == string.Empty || tableData.ContainsKey(cells[0])){
 				continue;
 			}else{	
 				
-				string l = string.Empty;
 				// A backslash in a cell becomes a line break in the stored text.
-				l = line.Replace('\\',"\n"[0]);
+				string row = line.Replace('\\',"\n"[0]);
 				// Pads with trailing commas so the stored row has at least needCellLength cells.
 				// For example, with needCellLength 5, the row "a,b" gets three commas, "a,b,,,",
 				// and splits into 5 cells.
-				int length = needCellLength - data.Length;
-				for(int i = 0 ; i < length ; i ++){
-					l += ',';
+				int missingCells = needCellLength - cells.Length;
+				for(int i = 0 ; i < missingCells ; i ++){
+					row += ',';
 				}
-				tableData.Add(data[0],l.Split(","[0]));
+				tableData.Add(cells[0],row.Split(","[0]));
 			}//end if
 
 		}
