@@ -55,7 +55,7 @@ public class Achievement : MonoBehaviour {
 	  float    putLeft = 30;
 	  float    statY = CS.y;
 	  float putDepth =-10;
-	  int    OneColumn =  4;
+	  int    columnCount =  4;
 	  float putWidth = 110;
 	  float  putHeight = 110;
 
@@ -82,7 +82,7 @@ public class Achievement : MonoBehaviour {
 		 oldType = nowType;
 	 // A new section starts below the rows used so far plus 110. For example, with 5 icons placed,
 	 // firstPut is 5, (5-1)/4 = 1 row, so the next section starts 220 lower.
-	 statY += (firstPut-1)/OneColumn*putHeight + 110;
+	 statY += (firstPut-1)/columnCount*putHeight + 110;
 	 firstPut = 1;
 	  } else {
 	 firstPut ++;
@@ -90,8 +90,8 @@ public class Achievement : MonoBehaviour {
 	  GameObject statIcon = Instantiate(icon) as GameObject;
 	  statIcon.transform.parent = folder[putCount].transform;
 	  statIcon.name = pair.Key;
-	  statIcon.GetComponent<CommonSetting>().x = putLeft + putWidth * ((firstPut-1)%OneColumn) + 45;
-	  statIcon.GetComponent<CommonSetting>().y = statY + putHeight * ((firstPut-1)/OneColumn) + 45;
+	  statIcon.GetComponent<CommonSetting>().x = putLeft + putWidth * ((firstPut-1)%columnCount) + 45;
+	  statIcon.GetComponent<CommonSetting>().y = statY + putHeight * ((firstPut-1)/columnCount) + 45;
 	  statIcon.GetComponent<CommonSetting>().z = putDepth-1;
 	  string iconPath = "PurchaseScene/TuneUpItem/TuneUpItem/"+statIcon.name+".png";
 	  if(nowType == 0) iconPath = "ProdScene/EnemyManager/"+statIcon.name+".png";
@@ -101,8 +101,8 @@ public class Achievement : MonoBehaviour {
 	  GameObject statButton = Instantiate(button) as GameObject;
 	  statButton.transform.parent = folder[putCount].transform;
 	  statButton.name = "AchieveButton";
-	  statButton.GetComponent<CommonSetting>().x = putLeft + putWidth * ((firstPut-1)%OneColumn);
-	  statButton.GetComponent<CommonSetting>().y = statY + putHeight * ((firstPut-1)/OneColumn);
+	  statButton.GetComponent<CommonSetting>().x = putLeft + putWidth * ((firstPut-1)%columnCount);
+	  statButton.GetComponent<CommonSetting>().y = statY + putHeight * ((firstPut-1)/columnCount);
 	  statButton.GetComponent<CommonSetting>().z = putDepth;
 	  statButton.GetComponent<AchievementButton>().Icon = statIcon;
 	  statButton.SetActive(true);
@@ -126,9 +126,9 @@ public class Achievement : MonoBehaviour {
   if(SylaRiaFramework.Server.GetBind("is_login_button", 0) == "1") {
 	LoginBorder.SetActive(true);
 	LoginBorder.GetComponent<CommonSetting>().x = 30;
-	LoginBorder.GetComponent<CommonSetting>().y = statY + putHeight * ((firstPut-1)/OneColumn) + 130;
+	LoginBorder.GetComponent<CommonSetting>().y = statY + putHeight * ((firstPut-1)/columnCount) + 130;
 	LoginBorder.GetComponent<CommonSetting>().z = putDepth;
-    LoginButton.FindDeep("LoginButton").transform.localPosition = new Vector3(0, -(statY + putHeight * ((firstPut-5)/OneColumn)), putDepth);
+    LoginButton.FindDeep("LoginButton").transform.localPosition = new Vector3(0, -(statY + putHeight * ((firstPut-5)/columnCount)), putDepth);
   } else {
     LoginBorder.SetActive(false);
   }

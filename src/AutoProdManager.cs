@@ -24,12 +24,12 @@ public class AutoProdManager : MonoBehaviour
         // below.
         yield return StartCoroutine(DM.Inited());
 
-        int cnt = 0;
+        int row = 0;
         foreach (var data in DM.tableProd)
         {
             GameObject autoprod = (GameObject)Instantiate(AutoProd);
-            // Row offset grows with cnt, so the third row (cnt 2) sits 300 units below the first.
-            autoprod.GetComponent<CommonSetting>().y += 150 * cnt;
+            // The offset grows with row, so the third row (row 2) sits 300 units below the first.
+            autoprod.GetComponent<CommonSetting>().y += 150 * row;
             autoprod.name = data.Key;
             // Rows are parented beside this manager, not under it.
             autoprod.transform.parent = transform.parent;
@@ -43,7 +43,7 @@ public class AutoProdManager : MonoBehaviour
                 switch (child.name)
                 {
                     case "Add":
-                        child.GetComponent<CommonSetting>().y += 150 * cnt;
+                        child.GetComponent<CommonSetting>().y += 150 * row;
                         child.name += data.Key;
                         break;
                     case "AutoProd":
@@ -60,18 +60,18 @@ public class AutoProdManager : MonoBehaviour
                         }
                         break;
                     case "BG":
-                        child.GetComponent<CommonSetting>().y += 150 * cnt;
+                        child.GetComponent<CommonSetting>().y += 150 * row;
                         child.name = "BG" + data.Key;
                         break;
                     case "Meter":
-                        child.GetComponent<CommonSetting>().y += 150 * cnt;
+                        child.GetComponent<CommonSetting>().y += 150 * row;
                         break;
                     case "Name":
-                        child.GetComponent<CommonSetting>().y += 150 * cnt;
+                        child.GetComponent<CommonSetting>().y += 150 * row;
                         break;
                 }
             }
-            cnt++;
+            row++;
         }
     }
 

@@ -55,12 +55,12 @@ public class AutoProdMeter : MonoBehaviour
 		if (DM.autoprodNum[key] > 0)
 		{
             double mag = 1d;
-            int a = 0;
+            int buyCount = 0;
             // The server-bound count and rate stay at a multiplier of 1 unless the parsed count is
             // reached; a failed rate parse leaves mag at 0.
-            if (int.TryParse(SylaRiaFramework.Server.GetBind("debug_" + key + "_buy_cnt", 0), out a))
+            if (int.TryParse(SylaRiaFramework.Server.GetBind("debug_" + key + "_buy_cnt", 0), out buyCount))
             {
-                if (DM.autoprodNum[key] >= a)
+                if (DM.autoprodNum[key] >= buyCount)
                 {
                     double.TryParse(SylaRiaFramework.Server.GetBind("debug_" + key + "_ex_speed_rate", 0), out mag);
                 }

@@ -8,7 +8,7 @@ using System.Collections.Generic;
 public class AutoProdName : MonoBehaviour
 {
 	string key;
-    string[] name;
+    string[] names;
     DataManager DM;
 	TextMesh TM;
     bool isUpdate;
@@ -20,7 +20,7 @@ public class AutoProdName : MonoBehaviour
 		TM = GetComponent<TextMesh>();
 		GetComponent<CommonSetting>().y = transform.parent.GetComponent<CommonSetting>().y + 3;
         // Column 1 holds '|'-separated names, one per upgrade level.
-        name = DM.TableProdAt(key)[1].Split('|');
+        names = DM.TableProdAt(key)[1].Split('|');
 		StartCoroutine(Init());
 	}
 
@@ -43,9 +43,9 @@ public class AutoProdName : MonoBehaviour
 
 		if (DM.autoprodNum[key] > 0)
 		{
-            // A status of -n selects name[n] when that index exists; any other status, including
-            // positive values, falls back to name[0].
-            TM.text = (name.Length >= -1 * DM.autoprodStatus[key] + 1 && -1 * DM.autoprodStatus[key] + 1 > 0) ? name[-1 *DM.autoprodStatus[key]] + ":" + DM.autoprodNum[key].ToString("G") : name[0] + ":" + DM.autoprodNum[key].ToString("G");
+            // A status of -n selects names[n] when that index exists; any other status, including
+            // positive values, falls back to names[0].
+            TM.text = (names.Length >= -1 * DM.autoprodStatus[key] + 1 && -1 * DM.autoprodStatus[key] + 1 > 0) ? names[-1 *DM.autoprodStatus[key]] + ":" + DM.autoprodNum[key].ToString("G") : names[0] + ":" + DM.autoprodNum[key].ToString("G");
 		}
 		else
 		{

@@ -10,7 +10,7 @@ public class BoostPopup : MonoBehaviour {
 	Animator animator;
 	public bool isAnim;
 	public bool isFirstOpen;
-	int state;
+	int cantBuyStateHash;
 	
 	void Start()
 	{
@@ -90,7 +90,7 @@ public class BoostPopup : MonoBehaviour {
 		isAnim = true;
 		Sm.PlaySE(2);
 		// CheckState waits on this hash, so it has to match the animator state path exactly.
-		state = Animator.StringToHash("Base Layer.CantBuy");
+		cantBuyStateHash = Animator.StringToHash("Base Layer.CantBuy");
 		StartCoroutine(CheckState());
 	}
 	
@@ -106,7 +106,7 @@ public class BoostPopup : MonoBehaviour {
 	}
 	IEnumerator CheckState(){
 		// The loop ends once the animator leaves the CantBuy state.
-		while(animator.GetCurrentAnimatorStateInfo(0).nameHash == state)
+		while(animator.GetCurrentAnimatorStateInfo(0).nameHash == cantBuyStateHash)
 		{
 			animator.SetBool("shake",false);
 			isAnim =false;

@@ -7,7 +7,7 @@ using System.Text;
 /// </summary>
 public class CARewardManager : MonoBehaviour {
 
-	private WebViewObject	w;
+	private WebViewObject	webView;
 	public 	GameObject		Obj_BackApp;
 
 	private string 		objectName = "CARewardManager";
@@ -39,9 +39,9 @@ public class CARewardManager : MonoBehaviour {
 		// The "car" flag is written before the guard, so it is set even when a page is already
 		// open.
 		PlayerPrefs.SetInt ("car", 1);
-		// After Destroy, Unity's overloaded == makes w compare as null, so a new page can open
+		// After Destroy, Unity's overloaded == makes webView compare as null, so a new page can open
 		// once the old one is gone.
-		if (w != null){return;}
+		if (webView != null){return;}
 		if (AdManager.ins != null){
 			AdManager.ins.PauseShowingBanner();	//広告消す
 		}
@@ -67,14 +67,14 @@ public class CARewardManager : MonoBehaviour {
 		string	crypt			= sb.ToString();
 		Obj_BackApp.SetActive(true);
 
-		w = new GameObject("WebViewObject").AddComponent<WebViewObject>();
-		GameObject.DontDestroyOnLoad(w);
-		w.Init(delegate(string msg) {
+		webView = new GameObject("WebViewObject").AddComponent<WebViewObject>();
+		GameObject.DontDestroyOnLoad(webView);
+		webView.Init(delegate(string msg) {
 			return;
 		},false,"Mozilla/5.0 (iPhone; CPU iPhone OS 7_1_2 like Mac OS X) AppleWebKit/537.51.2 (KHTML, like Gecko) Version/7.0 Mobile/11D257 Safari/9537.53");
-		w.SetVisibility(true);
-		w.SetMargins(0,80,0,0);
-		w.LoadURL(http + url + path + mediaid2 + "/" + mediaid + "/index.php?user_id=" + deviceKey + "&crypt=" + crypt,"ca"); //デバイスuuid　key v
+		webView.SetVisibility(true);
+		webView.SetMargins(0,80,0,0);
+		webView.LoadURL(http + url + path + mediaid2 + "/" + mediaid + "/index.php?user_id=" + deviceKey + "&crypt=" + crypt,"ca"); //デバイスuuid　key v
 	}
 	/// <summary>
 	/// シッピング画面閉じる
@@ -82,8 +82,8 @@ public class CARewardManager : MonoBehaviour {
 	public void OnClose(){
 		ServerManager.instance.ChipAPI ("car" ,0 ,delegate(bool res) {return;});
 		Obj_BackApp.SetActive(false);
-		if (w != null) {
-			Destroy(w.gameObject);
+		if (webView != null) {
+			Destroy(webView.gameObject);
 		}
 		if (AdManager.ins != null){
 			AdManager.ins.ResumeShowingBanner();	//広告再表示
@@ -98,9 +98,9 @@ public class CARewardManager : MonoBehaviour {
 	{		
 		if (pauseStatus == true){
 			Obj_BackApp.SetActive(false);
-			if (w != null) {
+			if (webView != null) {
 				ServerManager.instance.ChipAPI ("car" ,0 ,delegate(bool res) {return;});
-				Destroy(w.gameObject);
+				Destroy(webView.gameObject);
 			}
 		}else{
 			if (AdManager.ins != null){

@@ -61,7 +61,7 @@ public class EnemyLogButton : MonoBehaviour {
 		title = DM.TableEnemyAt(key)[2];
 		explain = DM.TableEnemyAt(key)[3];
 
-		string[] StrList = { 
+		string[] mes = { 
 			title,
 			string.Format(SMonoBehaviour<DataManager>.Instance.tableSomething["EnemyLogExplain"][1], explain, double.Parse(DM.TableEnemyAt(key)[7].Split(" "[0])[1])), 
 			string.Empty, 
@@ -70,7 +70,7 @@ public class EnemyLogButton : MonoBehaviour {
 
 		string iconPath = "ProdScene/EnemyManager/" + key + ".png";
 
-		SMonoBehaviour<PopupInit>.Instance.OnPopupUpdate(StrList, iconPath, this.gameObject, 0);
+		SMonoBehaviour<PopupInit>.Instance.OnPopupUpdate(mes, iconPath, this.gameObject, 0);
 	}
 
 	public bool UpdateLog(){
@@ -86,25 +86,25 @@ public class EnemyLogButton : MonoBehaviour {
 			tm.text = SMonoBehaviour<DataManager>.Instance.tableSomething["EnemyStatusNoDamage"][1];
 		}
 		else {
-			double dummy_e = DM.enemyDestroyLog[num];
+			double destroyed = DM.enemyDestroyLog[num];
 			string unit = string.Empty;
-			if(System.Math.Abs(dummy_e) >= 10000){
-				dummy_e = dummy_e / 10000;
+			if(System.Math.Abs(destroyed) >= 10000){
+				destroyed = destroyed / 10000;
 				unit = SMonoBehaviour<DataManager>.Instance.tableSomething["Unit"][1];
-				if(System.Math.Abs(dummy_e) >= 10000){
-					dummy_e = dummy_e / 10000;
+				if(System.Math.Abs(destroyed) >= 10000){
+					destroyed = destroyed / 10000;
 					unit = SMonoBehaviour<DataManager>.Instance.tableSomething["Unit"][2];
-					if(System.Math.Abs(dummy_e) >= 10000){
-						dummy_e = dummy_e / 10000;
+					if(System.Math.Abs(destroyed) >= 10000){
+						destroyed = destroyed / 10000;
 						unit = SMonoBehaviour<DataManager>.Instance.tableSomething["Unit"][3];
-						if(System.Math.Abs(dummy_e) >= 10000){
-							dummy_e = dummy_e / 10000;
+						if(System.Math.Abs(destroyed) >= 10000){
+							destroyed = destroyed / 10000;
 							unit = SMonoBehaviour<DataManager>.Instance.tableSomething["Unit"][4];
 						}
 					}
 				}
 			}
-			tm.text = string.Format(SMonoBehaviour<DataManager>.Instance.tableSomething["EnemyStatusDamage"][1], dummy_e.ToString("N0"), unit);
+			tm.text = string.Format(SMonoBehaviour<DataManager>.Instance.tableSomething["EnemyStatusDamage"][1], destroyed.ToString("N0"), unit);
 		}
 
 		return true;

@@ -15,7 +15,7 @@ public class Kobito : MonoBehaviour
     SpriteRenderer SR;
     Color oldColor;
     float alpha;
-    float r;
+    float forceRate;
     string path1;
     string path2;
     Sprite sp1;
@@ -25,9 +25,9 @@ public class Kobito : MonoBehaviour
 
 	void Start()
 	{
-        r = Random.Range(0.8f, 1.0f);
+        forceRate = Random.Range(0.8f, 1.0f);
         // Scales the inspector force by 0.8 to 1.0.
-        force = r * force;
+        force = forceRate * force;
 		SR = GetComponent<SpriteRenderer>();
         oldColor = SR.color;
         // Dividing x by 4 makes the throw mostly upward.

@@ -13,7 +13,7 @@ public class LoginController : MonoBehaviour {
 
 	private static Action<bool> lf;
 
-	string OFFISICAL_SITE_LOGIN_API = SylaRiaFramework.Server.APP_ROOT + "/library/official_site_api/htdocs/login.php";
+	string OFFICIAL_SITE_LOGIN_API = SylaRiaFramework.Server.APP_ROOT + "/library/official_site_api/htdocs/login.php";
 
 	// Use this for initialization
 	void Start()
@@ -21,13 +21,13 @@ public class LoginController : MonoBehaviour {
 		webview = (new GameObject("WebViewObject_Login")).AddComponent<WebViewObject>();
 		webview.Init(
 			cb: (msg) => {
-				var tmp = msg.Split('_');
+				var parts = msg.Split('_');
 				Debug.Log("TEST:" + this.gameObject);
-				if(tmp.Length < 2){
+				if(parts.Length < 2){
 					this.gameObject.SendMessage(msg);
 				}
 				else {
-					this.gameObject.SendMessage(tmp[0], tmp[1]);
+					this.gameObject.SendMessage(parts[0], parts[1]);
 				}
 			},
 			ua: "Mozilla/5.0 (iPhone; CPU iPhone OS 7_1_2 like Mac OS X) AppleWebKit/537.51.2 (KHTML, like Gecko) Version/7.0 Mobile/11D257 Safari/9537.53",
@@ -63,7 +63,7 @@ public class LoginController : MonoBehaviour {
 		if(IDManager.instance == null || IDManager.instance.trackingID == string.Empty){
 			Debug.Log("トラッキングID取得失敗");
 		}
-	    webview.LoadURL(OFFISICAL_SITE_LOGIN_API + "?uid=" + IDManager.instance.trackingID + "&unit=2");
+	    webview.LoadURL(OFFICIAL_SITE_LOGIN_API + "?uid=" + IDManager.instance.trackingID + "&unit=2");
 
 		webview.SetVisibility(true);
 	}

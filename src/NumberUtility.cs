@@ -61,12 +61,12 @@ public static class NumberUtility
 	/// 例: FormatUnit(123456, 2, false) = "12.35万"
 	/// </summary>
 	public static string FormatUnit(double value, int decimals, bool isZeroPadding){
-		int u = 0;
-		while(Math.Abs(value) >= 10000 && u < units.Length - 1){
+		int unitIndex = 0;
+		while(Math.Abs(value) >= 10000 && unitIndex < units.Length - 1){
 			value /= 10000;
-			u++;
+			unitIndex++;
 		}
 		string format = "0." + new string(isZeroPadding ? '0' : '#', decimals);
-		return value.ToString(format) + units[u];
+		return value.ToString(format) + units[unitIndex];
 	}
 }

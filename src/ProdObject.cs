@@ -29,8 +29,7 @@ public class ProdObject : MonoBehaviour
 	{
 		CS = GetComponent<CommonSetting>();
         // Spawns at x 480 to 500 with a random speed of 2 to 5 units per frame.
-        float a = Random.Range(480f, 500f);
-		CS.x = a;
+		CS.x = Random.Range(480f, 500f);
 		SCS = Stage.GetComponent<CommonSetting>();
         float b = Random.Range(50f, 51f);
         stagePos = new Vector3(300f, 365f, 0f);

@@ -45,14 +45,14 @@ public class ReviewBoost : MonoBehaviour
 		if (WeaponButton.isFirstBuy == false)
 			return;
 
-		string p = "PurchaseScene/Share/Review/ReviewIcon.png";
+		string iconPath = "PurchaseScene/Share/Review/ReviewIcon.png";
 		// While a boost is running the popup gets "false" as its fourth entry, and "ok" otherwise.
 		if (DM.boost > 0.0d) {
-			string[] a = {SMonoBehaviour<DataManager>.Instance.tableSomething["ReviewPopup"][2],SMonoBehaviour<DataManager>.Instance.tableSomething["ReviewPopup"][3],"","false"};
-			SMonoBehaviour<PopupInit>.Instance.OnPopupUpdate (a, p, gameObject,0);
+			string[] mes = {SMonoBehaviour<DataManager>.Instance.tableSomething["ReviewPopup"][2],SMonoBehaviour<DataManager>.Instance.tableSomething["ReviewPopup"][3],"","false"};
+			SMonoBehaviour<PopupInit>.Instance.OnPopupUpdate (mes, iconPath, gameObject,0);
 		} else {
-			string[] a = {SMonoBehaviour<DataManager>.Instance.tableSomething["ReviewPopup"][2],SMonoBehaviour<DataManager>.Instance.tableSomething["ReviewPopup"][3],"","ok"};
-			SMonoBehaviour<PopupInit>.Instance.OnPopupUpdate (a, p, gameObject,0);
+			string[] mes = {SMonoBehaviour<DataManager>.Instance.tableSomething["ReviewPopup"][2],SMonoBehaviour<DataManager>.Instance.tableSomething["ReviewPopup"][3],"","ok"};
+			SMonoBehaviour<PopupInit>.Instance.OnPopupUpdate (mes, iconPath, gameObject,0);
 		}
 	}
 

@@ -37,15 +37,15 @@ public class ShareBoost : MonoBehaviour
 			return;
 	
 
-		string p = "PurchaseScene/Share/Share/TwitterIcon.png";
+		string iconPath = "PurchaseScene/Share/Share/TwitterIcon.png";
 		// While a boost is running the fourth entry is "false"; otherwise it is "server", which
 		// selects title.png in OnBuy.
 		if (DM.boost > 0.0d) {
-			string[] a = {SMonoBehaviour<DataManager>.Instance.tableSomething["SharePopup"][2],SMonoBehaviour<DataManager>.Instance.tableSomething["SharePopup"][3],"","false"};
-			SMonoBehaviour<PopupInit>.Instance.OnPopupUpdate (a, p, gameObject,0);
+			string[] mes = {SMonoBehaviour<DataManager>.Instance.tableSomething["SharePopup"][2],SMonoBehaviour<DataManager>.Instance.tableSomething["SharePopup"][3],"","false"};
+			SMonoBehaviour<PopupInit>.Instance.OnPopupUpdate (mes, iconPath, gameObject,0);
 		} else {
-			string[] a = {SMonoBehaviour<DataManager>.Instance.tableSomething["SharePopup"][2],SMonoBehaviour<DataManager>.Instance.tableSomething["SharePopup"][3],"","server"};
-			SMonoBehaviour<PopupInit>.Instance.OnPopupUpdate (a, p, gameObject,0);
+			string[] mes = {SMonoBehaviour<DataManager>.Instance.tableSomething["SharePopup"][2],SMonoBehaviour<DataManager>.Instance.tableSomething["SharePopup"][3],"","server"};
+			SMonoBehaviour<PopupInit>.Instance.OnPopupUpdate (mes, iconPath, gameObject,0);
 		}
 	}
 

@@ -51,12 +51,12 @@ public class ShareButton : MonoBehaviour {
 		}
 		else if(SMonoBehaviour<PopupInit>.Instance.shareType == "achievement"){
 
-			string fbStr = SMonoBehaviour<PopupInit>.Instance.path.Replace(".png", "L.png");
-			Debug.Log(fbStr);
-			Sprite spri = SylaRiaFramework.Util.GetSprite(fbStr, new Vector2(0.5f, 0.5f));
-			if(spri != null){
-				Intent.Share(text, url, Application.persistentDataPath + "/Img/" + fbStr
-					, SylaRiaFramework.Server.GetBind("facebook_url", 0), "line://msg/image/" + Application.persistentDataPath + "/Img/" + fbStr);
+			string largePath = SMonoBehaviour<PopupInit>.Instance.path.Replace(".png", "L.png");
+			Debug.Log(largePath);
+			Sprite sprite = SylaRiaFramework.Util.GetSprite(largePath, new Vector2(0.5f, 0.5f));
+			if(sprite != null){
+				Intent.Share(text, url, Application.persistentDataPath + "/Img/" + largePath
+					, SylaRiaFramework.Server.GetBind("facebook_url", 0), "line://msg/image/" + Application.persistentDataPath + "/Img/" + largePath);
 			}
 			else {
 				Intent.Share(text, url, Application.persistentDataPath + "/Img/" + SMonoBehaviour<PopupInit>.Instance.path

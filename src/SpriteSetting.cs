@@ -57,7 +57,7 @@ public class SpriteSetting : SMonoBehaviour<SpriteSetting> {
             SetSprite ( path, isPivotCenter, isAutoAddCollision );
         }
     }
-    public void SetSprite ( string path, bool isCenter = true, bool isAddCollison = false ) {
+    public void SetSprite ( string path, bool isCenter = true, bool isAddCollision = false ) {
         path = path.Replace( "/Icon.png", ".png" );
         Vector2 pivot;
         if (isCenter) {
@@ -66,7 +66,7 @@ public class SpriteSetting : SMonoBehaviour<SpriteSetting> {
             pivot = Vector2.up;
         }
         gameObject.GetComponent<SpriteRenderer>().sprite = SylaRiaFramework.Util.GetSprite ( path, pivot );
-        if ( isAddCollison ) {
+        if ( isAddCollision ) {
             if ( gameObject.GetComponent<BoxCollider2D>() != null ) {
                 Destroy ( gameObject.GetComponent<BoxCollider2D>() );
             }

@@ -80,9 +80,9 @@ public class StatusChara : SMonoBehaviour<StatusChara>
 
     public void OnTouch()
     {
-        string[] str = new string[] { DM.tableCharaStatus[key[DM.charaLevel]][1], '\n' + DM.tableCharaStatus[key[DM.charaLevel]][2], string.Empty, "false" };
-        string str2 = gameObject.GetComponent<SpriteSetting>().path;
-        SMonoBehaviour<PopupInit>.Instance.OnPopupUpdate(str, str2);
+        string[] mes = new string[] { DM.tableCharaStatus[key[DM.charaLevel]][1], '\n' + DM.tableCharaStatus[key[DM.charaLevel]][2], string.Empty, "false" };
+        string iconPath = gameObject.GetComponent<SpriteSetting>().path;
+        SMonoBehaviour<PopupInit>.Instance.OnPopupUpdate(mes, iconPath);
     }
 
     /// <summary>

@@ -56,7 +56,7 @@ public class StoryManager : SMonoBehaviour<StoryManager> {
 		}
 	}
 
-	float dummy = 0;
+	float nextY = 0;
 
 	public void StartStory(int num){
 		bg = Instantiate(BG) as GameObject;
@@ -118,8 +118,8 @@ public class StoryManager : SMonoBehaviour<StoryManager> {
 	}
 
 	public void OnSlide(float dy){
-		dummy = CS.y - dy;
-		if(dummy >= topY && dummy <= bottomY)
+		nextY = CS.y - dy;
+		if(nextY >= topY && nextY <= bottomY)
 			CS.y -= dy;
 	}
 }

@@ -28,7 +28,7 @@ public class TuneUpItem : MonoBehaviour {
 	  float putHeight = 110;
 	  float   putWidth = 110;
 	  float   putDepth =-10;
-	  int    OneColumn =  4;
+	  int    columnCount =  4;
 
 	  int     putCount =  0;
       // The slot follows table order, so it decides position; "touchProd0" is skipped and takes no
@@ -53,26 +53,26 @@ public class TuneUpItem : MonoBehaviour {
 		  if(child.name == "BG") {
 		// Slot 5 lands in column 1, row 1: x = 30+110 = 140, y = 535+110 = 645. Icon, Lock and
 		// Close sit 45 further in and in front of the background.
-		child.GetComponent<CommonSetting>().x = putLeft + putWidth * (putCount % OneColumn);
-		child.GetComponent<CommonSetting>().y = putTop  + putHeight * (putCount / OneColumn);
+		child.GetComponent<CommonSetting>().x = putLeft + putWidth * (putCount % columnCount);
+		child.GetComponent<CommonSetting>().y = putTop  + putHeight * (putCount / columnCount);
 		child.GetComponent<CommonSetting>().z = putDepth;
 
 	      } else if(child.name == "Icon") {
-		child.GetComponent<CommonSetting>().x = putLeft + putWidth * (putCount % OneColumn) + 45;
-		child.GetComponent<CommonSetting>().y = putTop  + putHeight * (putCount / OneColumn) + 45;
+		child.GetComponent<CommonSetting>().x = putLeft + putWidth * (putCount % columnCount) + 45;
+		child.GetComponent<CommonSetting>().y = putTop  + putHeight * (putCount / columnCount) + 45;
 		child.GetComponent<CommonSetting>().z = putDepth-1;
 				string iconPath = "PurchaseScene/TuneUpItem/TuneUpItem/"+pair.Key+".png";
 				child.GetComponent<SpriteSetting>().isDynamicSprite = true;
 				child.GetComponent<SpriteSetting>().path = iconPath;
 
 	      } else if(child.name == "Lock") {
-		child.GetComponent<CommonSetting>().x = putLeft + putWidth * (putCount % OneColumn) + 45;
-		child.GetComponent<CommonSetting>().y = putTop  + putHeight * (putCount / OneColumn) + 45;
+		child.GetComponent<CommonSetting>().x = putLeft + putWidth * (putCount % columnCount) + 45;
+		child.GetComponent<CommonSetting>().y = putTop  + putHeight * (putCount / columnCount) + 45;
 		child.GetComponent<CommonSetting>().z = putDepth - 2;
 	      }
 	      else if(child.name == "Close") {
-		child.GetComponent<CommonSetting>().x = putLeft + putWidth * (putCount % OneColumn) + 45;
-		child.GetComponent<CommonSetting>().y = putTop  + putHeight * (putCount / OneColumn) + 45;
+		child.GetComponent<CommonSetting>().x = putLeft + putWidth * (putCount % columnCount) + 45;
+		child.GetComponent<CommonSetting>().y = putTop  + putHeight * (putCount / columnCount) + 45;
 		child.GetComponent<CommonSetting>().z = putDepth - 2;
 	      }
 	    }

@@ -25,15 +25,15 @@ public class WallController : MonoBehaviour, IRecieverMessage {
 		}
 
 		if (callFuncName == "Wall"){
-			string[] separater = sender.name.Split("_"[0]);
-			if(separater.Length < 3)
+			string[] nameParts = sender.name.Split("_"[0]);
+			if(nameParts.Length < 3)
 				return;
-			int num = 0;
-			int.TryParse(separater[2], out num);
+			int wallNo = 0;
+			int.TryParse(nameParts[2], out wallNo);
 
-			if(wallOrders.Length < num)
+			if(wallOrders.Length < wallNo)
 				return;
-			switch(wallOrders[num-1]){
+			switch(wallOrders[wallNo-1]){
 			case "ca": //CA
 				CARewardManager.instance.OnOpen();
 				break;
