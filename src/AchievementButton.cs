@@ -75,7 +75,7 @@ public class AchievementButton : MonoBehaviour {
 				// falls back to the normal image when that sprite does not load.
 				string filePath = SMonoBehaviour<PopupInit>.Instance.path.Replace(".png", "L.png");
 				Debug.Log(filePath);
-				Sprite spr = SylaRiaFramework.Util.GetSprite(filePath, new Vector2(0.5f, 0.5f));
+				Sprite spr = SylaRiaFramework.Util.GetSprite(filePath, SylaRiaFramework.Util.center);
 				if(spr != null)
 					Intent.Share(text, url, Application.persistentDataPath + "/Img/" + filePath, SylaRiaFramework.Server.GetBind("facebook_url", 0) , "line://msg/image/" + Application.persistentDataPath + "/Img/" + filePath);
 				else

@@ -400,14 +400,14 @@ public class AdManager : MonoBehaviour, IRecieverMessage {
 		int.TryParse(SylaRiaFramework.Server.GetBind(actionKey+"_limit_cnt"), out limitCount);
 
 		long nowTime = 0;
-		long nXtTime = 0;
+		long nextTime = 0;
 		// 数値化（yyyyMMddHHmmss）
 		long.TryParse(UNIX_EPOCH.AddSeconds(gameTime).ToString("yyyyMMddHHmmss"), out nowTime);
-		long.TryParse(UNIX_EPOCH.AddSeconds(nextAccessTime).ToString("yyyyMMddHHmmss"), out nXtTime);
+		long.TryParse(UNIX_EPOCH.AddSeconds(nextAccessTime).ToString("yyyyMMddHHmmss"), out nextTime);
 
 		// Both values are yyyyMMddHHmmss numbers taken from the epoch plus seconds. baseTime is 0
 		// until the time server answers, and nothing is checked or stored before that.
-		if(baseTime == 0 || nowTime == 0 || nXtTime == 0) {
+		if(baseTime == 0 || nowTime == 0 || nextTime == 0) {
 			Debug.LogError("データの取得に失敗");
 			return;
 		}
@@ -420,7 +420,7 @@ public class AdManager : MonoBehaviour, IRecieverMessage {
 		Debug.Log(sb.ToString());
 
 		// 余裕で過ぎている場合はカウントリセットしておく
-		if(nowTime >= nXtTime) {
+		if(nowTime >= nextTime) {
 			calledCount = 0;
 		}
 
@@ -472,9 +472,9 @@ public class AdManager : MonoBehaviour, IRecieverMessage {
 			autoProdRange = new int[parse.Length*2];
 			for(int i=0; i<parse.Length; i++){
 				if(parse[i] == string.Empty) continue;
-				string[] parse2 = parse[i].Split("-"[0]);
-				autoProdRange[i*2] = int.Parse(parse2[0]);
-				autoProdRange[i*2+1] = int.Parse(parse2[1]);
+				string[] bounds = parse[i].Split("-"[0]);
+				autoProdRange[i*2] = int.Parse(bounds[0]);
+				autoProdRange[i*2+1] = int.Parse(bounds[1]);
 			}
 		}
 		// The count list must have at least as many entries as range pairs, because
@@ -635,8 +635,8 @@ public class AdManager : MonoBehaviour, IRecieverMessage {
 		}
 	}
 
-	void ShowInterAdMob(bool limiting){
-		if(!limiting){
+	void ShowInterAdMob(bool withinLimit){
+		if(!withinLimit){
 			Debug.Log("Limited Show Admob");
 			if(SylaRiaFramework.Server.GetBind("urgent_switch_admob_to_adstir_video")=="1"){
 				Debug.Log("Switch To Adstir Video");
@@ -681,7 +681,7 @@ public class AdManager : MonoBehaviour, IRecieverMessage {
 			AppAnalyticsManager.instance.Count("chartboost_inter", "ad");
 		}
 	}
-	void ShowInterCharboostWebView(){
+	void ShowInterChartboostVideo(){
 		StartCoroutine(AD_Chartboost.instance.ShowRewardVideo());
 		if(AppAnalyticsManager.instance!=null){
 			AppAnalyticsManager.instance.Count("chartboost_video", "ad");
@@ -703,10 +703,10 @@ public class AdManager : MonoBehaviour, IRecieverMessage {
 	void ShowInterAdStirVideo(){
 		StartCoroutine(SNSManager.Instance.LimitCall("RewardVideo", delegate(bool res) {
 			if(res){
-				int appId = 0;
+				int spotId = 0;
 				string sType = interstitial_type.Replace("_inter", string.Empty);
-				int.TryParse(SylaRiaFramework.Server.GetBind("adstir_"+sType+"_reward_video"), out appId);
-				AdstirVideoReward.instance.Load(appId);
+				int.TryParse(SylaRiaFramework.Server.GetBind("adstir_"+sType+"_reward_video"), out spotId);
+				AdstirVideoReward.instance.Load(spotId);
 				if(AppAnalyticsManager.instance!=null){
 					AppAnalyticsManager.instance.Count("adstir_video", "ad");
 				}
@@ -730,7 +730,7 @@ public class AdManager : MonoBehaviour, IRecieverMessage {
 			ShowInterChartboost();
 			break;
 		case 4:
-			ShowInterCharboostWebView();
+			ShowInterChartboostVideo();
 			break;
 		case 5:
 			ShowInterAdStir();
@@ -744,8 +744,7 @@ public class AdManager : MonoBehaviour, IRecieverMessage {
 		}
 	}
 	void _InitTotalProdInter(double x){
-		string url = string.Empty;
-		url = string.Format(PATH_MASTER_TOTAL_PROD_INTER, SylaRiaFramework.Server.APP_ROOT, SylaRiaFramework.User.languageDir, "CSVAndroid");
+		string url = string.Format(PATH_MASTER_TOTAL_PROD_INTER, SylaRiaFramework.Server.APP_ROOT, SylaRiaFramework.User.languageDir, "CSVAndroid");
 		Dictionary<string, string> param = new Dictionary<string, string>();
 		param.Add("x", ""+x);
 		

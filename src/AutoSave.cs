@@ -6,7 +6,7 @@ public class AutoSave : MonoBehaviour {
 
 	float timer;
 
-	float time = 60f;
+	float saveInterval = 60f;
 
 	void Awake(){
 		//１，シーンを跨ぐ設定。
@@ -16,7 +16,7 @@ public class AutoSave : MonoBehaviour {
 		if(!SMonoBehaviour<DataManager>.Instance.isLoadedAll) return;
 		timer += Time.deltaTime;
 
-		if(timer >= time){
+		if(timer >= saveInterval){
 			Debug.Log ("AutoSave");
 			timer = 0;
 			

@@ -5,15 +5,15 @@ public class BoostText : MonoBehaviour {
 
 	public TextMesh tm;
 	public GameObject SubExplain;
-	TextMesh Stm;
+	TextMesh subExplainText;
 
 	// Use this for initialization
 	void Start () {
 		tm = GetComponent<TextMesh>();
 		// Both labels are cleared first, but Show fills only this object's own text.
 		tm.text = "";
-		Stm = SubExplain.GetComponent<TextMesh>();
-		Stm.text = "";
+		subExplainText = SubExplain.GetComponent<TextMesh>();
+		subExplainText.text = "";
 		Show();
 	}
 	void Show () {

@@ -103,7 +103,7 @@ public class CommonUIDManager : MonoBehaviour
         };
         requestQueue.Add ( request );
     }
-    void GetErrorMessage ( string domain, string errorcode ) 
+    void AddErrorMessage ( string domain, string errorcode ) 
     {
         if ( errorcode == string.Empty ) {
             return;
@@ -293,19 +293,19 @@ public class CommonUIDManager : MonoBehaviour
 
     // all request
     public Dictionary<string, object> VerifyRequestError ( string text, string domain ) {
-        string[] strings = text.Replace("\r", string.Empty).Split('\n');
-        if(strings.Length >= 2 ) {
-            downloadData = strings[0];
-            downloadPublicKey = strings[1];
+        string[] lines = text.Replace("\r", string.Empty).Split('\n');
+        if(lines.Length >= 2 ) {
+            downloadData = lines[0];
+            downloadPublicKey = lines[1];
         }
-        var obj = EncryptUtility.DecodePayload ( strings[0] ) as Dictionary<string, object>;
+        var obj = EncryptUtility.DecodePayload ( lines[0] ) as Dictionary<string, object>;
         if ( obj == null ) {
             return null;
         }
         // is error
         if( obj.ContainsKey ( "error_code" ) == false || obj["error_code"].ToString() != "0" ) {
             errorLists = new List<string>();
-            GetErrorMessage ( domain, obj.ContainsKey ( "error_code" ) ? obj["error_code"].ToString() : string.Empty );
+            AddErrorMessage ( domain, obj.ContainsKey ( "error_code" ) ? obj["error_code"].ToString() : string.Empty );
             Debug.Log ( "Failed " + domain );
             return null;
         }

@@ -17,10 +17,10 @@ public class DamageTemplate : MonoBehaviour
 			Destroy(gameObject);
 			return;
 		}
-		TextMesh text = GetComponent<TextMesh>();
-		if(text == null) text = gameObject.AddComponent<TextMesh>();
-		text.text = data.mes;
-		text.color = data.color;
+		TextMesh textMesh = GetComponent<TextMesh>();
+		if(textMesh == null) textMesh = gameObject.AddComponent<TextMesh>();
+		textMesh.text = data.mes;
+		textMesh.color = data.color;
 		transform.position = data.pos;
 	}
 

@@ -12,9 +12,9 @@ public class FollowCamera : MonoBehaviour {
 			Debug.LogError("not found");
 		}
 
-		Vector3 dummy = transform.position;
-		dummy = new Vector3(dummy.x, cam.transform.position.y, dummy.z);
-		transform.position = dummy;
+		Vector3 pos = transform.position;
+		pos = new Vector3(pos.x, cam.transform.position.y, pos.z);
+		transform.position = pos;
 	}
 	
 	// Update is called once per frame
@@ -26,8 +26,8 @@ public class FollowCamera : MonoBehaviour {
 			Debug.LogError("not found");
 		}
 
-		Vector3 dummy = transform.position;
-		dummy = new Vector3(dummy.x, cam.transform.position.y, dummy.z);
-		transform.position = dummy;
+		Vector3 pos = transform.position;
+		pos = new Vector3(pos.x, cam.transform.position.y, pos.z);
+		transform.position = pos;
 	}
 }

@@ -66,7 +66,7 @@ public class ShareBoost : MonoBehaviour
 		}else if(SMonoBehaviour<PopupInit>.Instance.shareType == "achievement"){
 			string path = SMonoBehaviour<PopupInit>.Instance.path.Replace(".png","L.png");
 			Debug.Log(path);
-			Sprite sprite = Util.GetSprite(path,new Vector2(0.5f,0.5f));
+			Sprite sprite = Util.GetSprite(path,Util.center);
 			if(sprite != null){
 				Intent.Share(msg,url,Application.persistentDataPath + "/Img/"+path,Server.GetBind("facebook_url",0),"line://msg/image/" + Application.persistentDataPath +"/Img/"+path);
 			}else{

@@ -53,7 +53,7 @@ public class ShareButton : MonoBehaviour {
 
 			string largePath = SMonoBehaviour<PopupInit>.Instance.path.Replace(".png", "L.png");
 			Debug.Log(largePath);
-			Sprite sprite = SylaRiaFramework.Util.GetSprite(largePath, new Vector2(0.5f, 0.5f));
+			Sprite sprite = SylaRiaFramework.Util.GetSprite(largePath, SylaRiaFramework.Util.center);
 			if(sprite != null){
 				Intent.Share(text, url, Application.persistentDataPath + "/Img/" + largePath
 					, SylaRiaFramework.Server.GetBind("facebook_url", 0), "line://msg/image/" + Application.persistentDataPath + "/Img/" + largePath);

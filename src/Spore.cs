@@ -9,7 +9,7 @@ public class Spore : MonoBehaviour
 {
 	GameObject followObject;
 	CommonSetting CS;
-	CommonSetting CS2;
+	CommonSetting followSetting;
 
 	void Start()
 	{
@@ -21,7 +21,7 @@ public class Spore : MonoBehaviour
 	public void SetFollow(GameObject follow)
 	{
 		followObject = follow;
-		CS2 = followObject.GetComponent<CommonSetting>();
+		followSetting = followObject.GetComponent<CommonSetting>();
     }
 
     IEnumerator Move()
@@ -32,9 +32,9 @@ public class Spore : MonoBehaviour
             if(followObject)
             {
                 // Closes 1/20 of the remaining gap each frame, so it slows as it nears the target.
-                CS.x += (CS2.x - CS.x) / 20;
-                CS.y += (CS2.y - CS.y) / 20;
-                CS.z = CS2.z;
+                CS.x += (followSetting.x - CS.x) / 20;
+                CS.y += (followSetting.y - CS.y) / 20;
+                CS.z = followSetting.z;
             }
         }
     }

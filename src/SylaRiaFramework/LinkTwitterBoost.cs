@@ -8,8 +8,7 @@ namespace SylaRiaFramework
 		{
 			App.isPostBoost = true;
 			
-			string msg = Server.GetBind("share_text", 0).Replace("%prod%",NumberUtility.FormatUnit(SMonoBehaviour<DataManager>.Instance.sumprod,2,false));
-			;   //-シェアするテキストメッセージ
+			string msg = Server.GetBind("share_text", 0).Replace("%prod%",NumberUtility.FormatUnit(SMonoBehaviour<DataManager>.Instance.sumprod,2,false));    //-シェアするテキストメッセージ
 			string url = Server.GetBind("share_url", 0);
 			
 			// The image depends on shareType; unknown values post nothing, although isPostBoost
@@ -23,7 +22,7 @@ namespace SylaRiaFramework
 				// the original path.
 				string path = SMonoBehaviour<PopupInit>.Instance.path.Replace(".png","L.png");
 				Debug.Log(path);
-				Sprite sprite = Util.GetSprite(path,new Vector2(0.5f,0.5f));
+				Sprite sprite = Util.GetSprite(path,Util.center);
 				if(sprite != null){
 					Intent.OnPostToTwitter(msg,url,Application.persistentDataPath + "/Img/"+path);
 				}else{
