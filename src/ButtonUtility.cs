@@ -16,12 +16,12 @@ public class ButtonUtility : MonoBehaviour
 
 	public static string GetObjPath(string message) {
 		if ( message == string.Empty ) return string.Empty;
-		string[] ss = message.Replace("\r",string.Empty).Split("\n"[0]);
-		return ss[0];
+		string[] parts = message.Replace("\r",string.Empty).Split("\n"[0]);
+		return parts[0];
 	}
 	public static string GetObjName(string message) {
-		string[] ss = GetObjPath(message).Split("/"[0]);
-		return ss[ss.Length-1];
+		string[] parts = GetObjPath(message).Split("/"[0]);
+		return parts[parts.Length-1];
 	}
 	public static GameObject GetObj(string message) {
 		GameObject targetObj = GameObject.Find(GetObjPath(message));
@@ -41,14 +41,14 @@ public class ButtonUtility : MonoBehaviour
 		return targetObj.transform.parent.gameObject;
 	}
 	public static int GetID(string message) {
-		string[] ss = GetObjName(message).Split("_"[0]);
+		string[] parts = GetObjName(message).Split("_"[0]);
 		//Singleton_type_idとかをはいけいにする。
-		if ( ss.Length < 3 ) {
+		if ( parts.Length < 3 ) {
 			Debug.LogError("not found id in object name:" + message);
 			return 0;
 		}
 		int id = 0;
-		if ( !int.TryParse(ss[2],out id) ) {
+		if ( !int.TryParse(parts[2],out id) ) {
 			Debug.LogError("failed tryparse for int:"+message);
 			return 0;
 		}

@@ -71,7 +71,7 @@ public class DownloadManager : MonoBehaviour {
 	/// </summary>
 	public void GetSprite(DOWNLOAD_TYPE type,string filePath,Action<Sprite[],uint> callback){
 		if(type == DOWNLOAD_TYPE.ASSETBUNDLE || type == DOWNLOAD_TYPE.ASSETBUNDLE_MULTI){
-			Debug.LogError("AssetBundleを使う際は、GetSprite(DOWNLOAD_TYPE,string,string,string,Actoin<Sprite[],int>)をご利用ください");
+			Debug.LogError("AssetBundleを使う際は、GetSprite(DOWNLOAD_TYPE,string,string,string,Action<Sprite[],uint>)をご利用ください");
 			return;
 		}
 		downloadIDSeq++;
@@ -401,12 +401,12 @@ public class DownloadManager : MonoBehaviour {
 
 		
 		Debug.Log("DownloadManager GetAssetAll");
-		var o = request.GetAssetAll<Sprite>();
-		Debug.Log("DownloadManager O Length"+ o.Length);
+		var sprites = request.GetAssetAll<Sprite>();
+		Debug.Log("DownloadManager O Length"+ sprites.Length);
 		
-		Sprite[] resSprite = new Sprite[o.Length];
-		for(int i = 0;i < o.Length;i++){
-			resSprite[i] = (Sprite)o[i];
+		Sprite[] resSprite = new Sprite[sprites.Length];
+		for(int i = 0;i < sprites.Length;i++){
+			resSprite[i] = sprites[i];
 			Debug.Log("sprite"+resSprite[i].name);
 		}
 

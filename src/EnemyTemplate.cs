@@ -159,7 +159,7 @@ public class EnemyTemplate : MonoBehaviour
         }
         attackCount--;
 
-        GameObject pRefab = SylaRiaFramework.Util.CreateGameObject("Lib/EnemyManager/DamageTemplate", "DamageTemplate", transform);
+        GameObject damageText = SylaRiaFramework.Util.CreateGameObject("Lib/EnemyManager/DamageTemplate", "DamageTemplate", transform);
 
         SylaRiaFramework.TextData data = new SylaRiaFramework.TextData();
         data.color = Color.red;
@@ -167,7 +167,7 @@ public class EnemyTemplate : MonoBehaviour
         data.mes = "-" + oneDestroy.ToString("N0");
         data.VeilScene = new string[] { "PurchaseScene", "StatusScene" };
 
-        pRefab.SendMessage("Init", data);
+        damageText.SendMessage("Init", data);
     }
 
     public void Disappear()

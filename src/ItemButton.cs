@@ -161,7 +161,7 @@ public class ItemButton : MonoBehaviour {
 	  LoadData();
 	  string[] mes = new string[4];
 	  switch(type) {
-	  case 1 ://tochprod
+	  case 1 ://touchprod
 		if(status == 2) {
 		  mes[0] = "?????";
 		  mes[1] = string.Format( SMonoBehaviour<DataManager>.Instance.tableSomething["ItemUnlockTapText"][1]  , (costInit.ToString("N0")), DM.TableItemAt(key)[7] );
@@ -301,7 +301,7 @@ public class ItemButton : MonoBehaviour {
 		  Debug.Log("このアイテムに対応するAchievementはないよ");
 	  }
 	  switch(type) {
-	  case 1 ://tochprod
+	  case 1 ://touchprod
 		DM.itemStatus[key] = 0;
 		DM.itemNum[key] = 1;
 		DM.TouchprodName = key;

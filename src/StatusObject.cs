@@ -9,7 +9,7 @@ public class StatusObject : SMonoBehaviour<StatusObject>
 {
     DataManager DM;
     ServerManager SM;
-    SoundManager Sm;
+    SoundManager soundManager;
     public bool isUpdate;
     public List<string> key;
     public GameObject Stage;
@@ -23,13 +23,13 @@ public class StatusObject : SMonoBehaviour<StatusObject>
 
     public int openProd;
 
-    int oldNum;
+    int stageNum;
 
 	void Start()
 	{
 		DM = SMonoBehaviour<DataManager>.Instance;
         SM = SMonoBehaviour<ServerManager>.Instance;
-        Sm = SMonoBehaviour<SoundManager>.Instance;
+        soundManager = SMonoBehaviour<SoundManager>.Instance;
         StartCoroutine(Init());
     }
 
@@ -65,8 +65,8 @@ public class StatusObject : SMonoBehaviour<StatusObject>
                 openProd++;
             }
         }
-        oldNum = int.Parse(DM.tableCharaStatus[key[DM.charaLevel]][6]);
-        stageSS.SetSprite("ProdScene/Stage/Stage" + oldNum + ".png", true, false);
+        stageNum = int.Parse(DM.tableCharaStatus[key[DM.charaLevel]][6]);
+        stageSS.SetSprite("ProdScene/Stage/Stage" + stageNum + ".png", true, false);
         isUpdate = true;
     }
 
@@ -81,7 +81,7 @@ public class StatusObject : SMonoBehaviour<StatusObject>
         double need = double.Parse(DM.tableCharaStatus[key[DM.charaLevel]][3]);
         // The spawn interval is 1 / column 4 times a random 1 to 10; a column value of 2 gives 0.5
         // to 5 seconds.
-        float autoadd = 1.0f / float.Parse(DM.tableCharaStatus[key[DM.charaLevel]][4]) * Random.Range(1f, 10f);
+        float spawnInterval = 1.0f / float.Parse(DM.tableCharaStatus[key[DM.charaLevel]][4]) * Random.Range(1f, 10f);
         if (DM.Speed >= need)
         {
             if (DM.charaLevel < DM.tableCharaStatus.Count - 1)
@@ -107,7 +107,7 @@ public class StatusObject : SMonoBehaviour<StatusObject>
             gameObject.name = key[DM.charaLevel];
         }
         // Automatic walkers only spawn while at least one AutoProd0 is owned.
-        if (timer > autoadd && DM.AutoprodNum["AutoProd0"] > 0)
+        if (timer > spawnInterval && DM.AutoprodNum["AutoProd0"] > 0)
         {
             AutoProd(int.Parse(DM.tableCharaStatus[key[DM.charaLevel]][5]));
             timer = 0;
@@ -116,28 +116,28 @@ public class StatusObject : SMonoBehaviour<StatusObject>
 
     public void ChangeSprite()
     {
-        // oldNum 0 is taken as no stage yet, so the level-up sound is skipped.
-        if (oldNum != 0)
+        // stageNum 0 is taken as no stage yet, so the level-up sound is skipped.
+        if (stageNum != 0)
         {
-            Sm.PlaySE(6);
+            soundManager.PlaySE(6);
         }
         
         Destroy(SylaRiaFramework.App.waitingCanvas);
 
-        // A failed parse sets oldNum to 0.
-        int.TryParse(DM.tableCharaStatus[key[DM.charaLevel]][6], out oldNum);
-        Debug.Log(oldNum);
-        stageSS.SetSprite("ProdScene/Stage/Stage" + oldNum + ".png", true, false);
+        // A failed parse sets stageNum to 0.
+        int.TryParse(DM.tableCharaStatus[key[DM.charaLevel]][6], out stageNum);
+        Debug.Log(stageNum);
+        stageSS.SetSprite("ProdScene/Stage/Stage" + stageNum + ".png", true, false);
     }
 
-    public void AutoProd(int loop)
+    public void AutoProd(int count)
     {
-        for(int i = 0; i < loop; i++)
+        for(int i = 0; i < count; i++)
         {
             // With openProd at 0 this always yields 0.
             int rand = Random.Range(0, openProd);
             GameObject prod = Instantiate(Resources.Load("ProdScene/TouchProd/kobito")) as GameObject;
-            prod.name = Resources.Load("ProdScene/TouchProd/kobito").name + string.Empty + rand;
+            prod.name = Resources.Load("ProdScene/TouchProd/kobito").name + rand;
             prod.transform.parent = GameObject.Find("ProdScene/TouchProd").transform;
             prod.SetActive(true);
         }

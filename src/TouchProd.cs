@@ -17,7 +17,7 @@ public class TouchProd : MonoBehaviour
     public float y;
     public float z;
 
-    Vector2 v;
+    Vector2 worldPos;
     bool isHide;
     bool isAppear;
 
@@ -50,8 +50,8 @@ public class TouchProd : MonoBehaviour
         }
 
         // Converts pixel coordinates from the top-left into world units.
-        v = new Vector2(Global.BaseTopLeftX + x / Global.PixelToUnits, Global.BaseTopLeftY - y / Global.PixelToUnits);
-        transform.position = new Vector3(v.x, v.y, z);
+        worldPos = new Vector2(Global.BaseTopLeftX + x / Global.PixelToUnits, Global.BaseTopLeftY - y / Global.PixelToUnits);
+        transform.position = new Vector3(worldPos.x, worldPos.y, z);
         scale = transform.localScale;
         miniScale = new Vector3(scale.x * 0.9f, scale.y * 0.9f, scale.z * 1f);
         isReadyTouch = true;
@@ -65,12 +65,12 @@ public class TouchProd : MonoBehaviour
 
     void Update()
     {
-        v = new Vector2(Global.BaseTopLeftX + x / Global.PixelToUnits, Global.BaseTopLeftY - y / Global.PixelToUnits);
+        worldPos = new Vector2(Global.BaseTopLeftX + x / Global.PixelToUnits, Global.BaseTopLeftY - y / Global.PixelToUnits);
         if (isCameraFollow)
         {
-            v.y += Camera.main.transform.position.y;
+            worldPos.y += Camera.main.transform.position.y;
         }
-        transform.position = new Vector3(transform.position.x, v.y, z);
+        transform.position = new Vector3(transform.position.x, worldPos.y, z);
 
         // Below world y -4, it slides down 50 per frame up to y 800 and then counts as hidden.
         if (transform.position.y < -4 && !isHide)
@@ -137,7 +137,7 @@ public class TouchProd : MonoBehaviour
         double.TryParse(DM.TableItemAt(DM.TouchprodName)[4], out prod);
         DM.SetAddProd(prod, true);
 
-        GameObject pRefab = SylaRiaFramework.Util.CreateGameObject("Lib/EnemyManager/DamageTemplate", "DamageTemplate", transform);
+        GameObject damageText = SylaRiaFramework.Util.CreateGameObject("Lib/EnemyManager/DamageTemplate", "DamageTemplate", transform);
 
         SylaRiaFramework.TextData data = new SylaRiaFramework.TextData();
         data.color = Color.green;
@@ -145,7 +145,7 @@ public class TouchProd : MonoBehaviour
         data.mes = "+" + prod;
         data.VeilScene = new string[] { "PurchaseScene", "StatusScene" };
 
-        pRefab.SendMessage("Init", data);
+        damageText.SendMessage("Init", data);
 
         if (DM.achievement.ContainsKey(DM.TouchprodName))
         {
@@ -172,9 +172,9 @@ public class TouchProd : MonoBehaviour
         animator.SetBool("touch", false);
     }
 
-    void Prod(int num)
+    void Prod(int count)
     {
-        for(int i = 0; i < num; i++)
+        for(int i = 0; i < count; i++)
         {
             GameObject cloneKobito = Instantiate(kobito);
             cloneKobito.transform.parent = transform.parent;

@@ -27,7 +27,7 @@ public class WeaponButton : MonoBehaviour {
     public int weaponLimit;
   private bool isUpdate;
     private double cost;
-  private string[] mes      = new string[2];
+  private string[] countTexts = new string[2];
   private TextMesh[] TM;
   private GameObject       obj;
 
@@ -43,12 +43,12 @@ public class WeaponButton : MonoBehaviour {
 
     void Update(){
 	  if(!isUpdate) return;
-	  mes[0] = "×" + DM.weaponNum[key].ToString("G") + "\n";
+	  countTexts[0] = "×" + DM.weaponNum[key].ToString("G") + "\n";
 	  // A stored limit of 0 means none was raised yet, and the table default in column 5 is shown.
-	  mes[1] = string.Format( SMonoBehaviour<DataManager>.Instance.tableSomething["WeaponNum"][1]  ,      ((DM.weaponLimit[key] == 0)? int.Parse(DM.TableWeaponAt(key)[5]) : DM.weaponLimit[key]   ).ToString("G")
+	  countTexts[1] = string.Format( SMonoBehaviour<DataManager>.Instance.tableSomething["WeaponNum"][1]  ,      ((DM.weaponLimit[key] == 0)? int.Parse(DM.TableWeaponAt(key)[5]) : DM.weaponLimit[key]   ).ToString("G")
 		);
-	  TM[0].text = mes[0];
-	  TM[1].text = mes[1];
+	  TM[0].text = countTexts[0];
+	  TM[1].text = countTexts[1];
 
     }
 
