@@ -28,7 +28,7 @@ public class AttractionController : MonoBehaviour {
 		}
 
 		//Wall
-		if(SylaRiaFramework.Server.GetBind("admode_wall") == "1" && ReviewManager.instance.InvisibleWallButton()){
+		if(SylaRiaFramework.Server.GetBind("admode_wall") == "1" && ReviewManager.instance.VisibleWallButton()){
 			useObjList.Add(OBJ_Wall);
 		}
 

@@ -30,7 +30,7 @@ public class ReviewManager : SMonoBehaviour<ReviewManager>
 	/// <summary>
 	/// ウォール(無料チップ)のボタンを出してよいか。ストアの審査中(is_store_review が "1")は出さない。
 	/// </summary>
-	public bool InvisibleWallButton(){
+	public bool VisibleWallButton(){
 		return Server.GetBind("is_store_review") != "1";
 	}
 
